@@ -1,0 +1,23 @@
+using System;
+using System.ComponentModel;
+using System.Data.Odbc;
+
+using Zaltevan.Evolution.EvolutionLibrary.Comm.Framework;
+using Zaltevan.Evolution.EvolutionLibrary.Comm.Types;
+using Zaltevan.Evolution.EvolutionLibrary.Comm.Exceptions;
+
+namespace Zaltevan.Evolution.EvolutionLibrary
+{
+    /// <summary>
+    /// Component that stores customer data; saveKey marks the loaded data as changed so it is
+    /// written later.
+    /// </summary>
+    public interface IDatoClienteComponent : IComponent, IDisposable
+    {
+
+        //Marca los datos cargados como modificados, para que en un posterior saveKey
+        //sean actualizados o insertados en base de datos.
+        void saveKey();
+
+    }
+}
