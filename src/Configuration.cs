@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.IO;
 using System.Web;
-using Zaltevan.Evolution.BusinessLayer.Gestion;
 using System.Collections.Generic;
 
 namespace Zaltevan.Evolution.EvolutionLibrary

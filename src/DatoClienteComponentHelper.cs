@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Zaltevan.Evolution.BusinessLayer.Gestion;
 using System.Web;
 using Zaltevan.Evolution.EvolutionLibrary;
 

@@ -2,9 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data.Odbc;
 
-using Zaltevan.Evolution.EvolutionLibrary.Comm.Framework;
-using Zaltevan.Evolution.EvolutionLibrary.Comm.Types;
-using Zaltevan.Evolution.EvolutionLibrary.Comm.Exceptions;
 
 namespace Zaltevan.Evolution.EvolutionLibrary
 {

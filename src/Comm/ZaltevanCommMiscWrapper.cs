@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using ZALTEVAN.Comun;
 
-using Zaltevan.Evolution.EvolutionLibrary.Comm.Types;
 
 namespace Zaltevan.Evolution.EvolutionLibrary.Comm
 {

@@ -166,7 +166,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
         /// agentId and type are taken as decimal because the database returns numeric columns that
         /// way. For example, type 3.0m becomes 3. A DBNull type becomes -1.
         /// </summary>
-        internal void Load(decimal agentId, dynamic name, dynamic secondName, dynamic lastName, dynamic personalId, dynamic type, dynamic login, dynamic loginAcd, long idAgentSession, dynamic email, dynamic credentials)
+        internal void Load(decimal agentId, object name, object secondName, object lastName, object personalId, object type, object login, object loginAcd, long idAgentSession, object email, object credentials)
         {
             AgentId = (long)agentId;
             Name = name != DBNull.Value ? (string)name : null;

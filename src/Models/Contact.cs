@@ -1,4 +1,3 @@
-using ZALTEVAN.Comun.Enumerator;
 using Zaltevan.Evolution.EvolutionLibrary.ExtensionMethods;
 using System;
 using System.ComponentModel;
@@ -95,8 +94,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
         {
             get
             {
-                ECanal canal;
-                // The number is parsed as an ECanal name or value; a number with no description
+                ChannelType canal;
+                // The number is parsed as a ChannelType name or value; a number with no description
                 // falls back to its own digits, for example "7".
                 if (!Enum.TryParse(this.Channel.ToString(), out canal))
                 {

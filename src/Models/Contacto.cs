@@ -65,7 +65,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
         {
             get
             {
-                ZALTEVAN.Comun.Enumerator.ECanal canal;
+                ChannelType canal;
                 // Falls back to the raw number when the value has no matching enum member, so an
                 // unknown channel still shows something.
                 return Enum.TryParse(Canal.ToString(), out canal) ? canal.ToDescription() : Canal.ToString();

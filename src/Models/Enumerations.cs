@@ -284,4 +284,13 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
         [EnglishTranslation("SegmentAttribute")]
         Atributo_Segmento
     }
+
+    /// <summary>
+    /// Kind of a campaign schedule condition, as stored in tbScheduleConditions.Type.
+    /// </summary>
+    public enum eScheduleConditionType
+    {
+        INCLUDE = 0,
+        EXCLUDE = 1
+    }
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ZALTEVAN.Comun;
-using ZALTEVAN.Comun.zaltevanCommMisc;
+using static ZALTEVAN.Comun.zaltevanCommMisc;
 
 namespace Zaltevan.Evolution.EvolutionLibrary.Models
 {

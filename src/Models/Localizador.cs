@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Zaltevan.Evolution.EvolutionLibrary.BusinessLayer;
 using System.Data;
 using Zaltevan.Evolution.EvolutionLibrary.ExtensionMethods;
 

@@ -1,4 +1,3 @@
-using Evolution.TZ.Services;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
@@ -7,6 +6,15 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 {
     class ScheduleCondition
     {
+        /// <summary>
+        /// Values of Type: IN_TARGET keeps matching dates (IsActive's Type 0), DEFAULT inverts.
+        /// </summary>
+        internal static class ScheduleConditionType
+        {
+            internal const int IN_TARGET = 0;
+            internal const int DEFAULT = 1;
+        }
+
         public long IdScheduleCondition { get; internal set; }
         public long IdSchedule { get; internal set; }
         public int Type { get; set; }

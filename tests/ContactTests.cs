@@ -1,0 +1,54 @@
+using System.Linq;
+using Xunit;
+using Zaltevan.Evolution.EvolutionLibrary;
+
+namespace EvolutionLibrary.Tests
+{
+    public class ContactTests
+    {
+        [Fact]
+        public void GestionInit_LoadsTheWholeContactIntoTheSession()
+        {
+            Web.Request(Web.Contact);
+            Assert.False(Gestion.IsLoaded);
+
+            Gestion.Init(System.Web.HttpContext.Current.Request.QueryString, "Inicio.aspx");
+
+            Assert.True(Gestion.IsLoaded);
+            Assert.Equal("Luis", Gestion.Cliente.Nombre);
+            Assert.Equal("A", Gestion.Cliente.Atributo_Segmento);
+            Assert.Equal("Ventas", Gestion.Campanya.Nombre);
+            Assert.Equal(new long[] { 1, 2, 3 }, Gestion.Campanya.Finales.Select(f => f.IdFinal).OrderBy(i => i));
+            Assert.Equal("Inicio.aspx", Gestion.Campanya.Argumentario.PaginaInicio);
+            Assert.Equal("Ana", Gestion.Agente.Nombre);
+            Assert.Equal(2, Gestion.Agente.Tipo);
+            Assert.Equal(33, Gestion.Agente.Sesion.IdPuestoTrabajo);
+            Assert.Equal(500, Gestion.Transaccion.IdTransaccion);
+            Assert.Equal("600111222", Gestion.Transaccion.LocalizadorActual);
+            Assert.Equal(5001, Gestion.Transaccion.ContactoInicial.IdContacto);
+            Assert.Equal("600111222", Gestion.Transaccion.ContactoInicial.Origen);
+            // Gestion.Init hands on to EvoAPI.Init, which fills the English face too.
+            Assert.Equal("Luis", EvoAPI.Customer.Name);
+            Assert.Equal(7, EvoAPI.Agent.AgentId);
+            Assert.Equal("ana@example.com", EvoAPI.Agent.Email);
+            Assert.Equal(5001, EvoAPI.Transaction.OriginatingContact.ContactId);
+            Assert.Equal(3, EvoAPI.Campaign.CallDispositions.Count);
+        }
+
+        [Fact]
+        public void EvoAPIInit_WithIdContacto_LoadsThatContact()
+        {
+            Web.Request(Web.Contact + "&IdContacto=5000&AgentApp=1&WebAgentAPI=http://127.0.0.1:1/api");
+
+            EvoAPI.Init(System.Web.HttpContext.Current.Request.QueryString, "Start.aspx");
+
+            Assert.True(EvoAPI.IsLoaded);
+            Assert.Equal(EAgentApp.EAP_WEBAGENT, AgentApp.AgentAppType);
+            Assert.Equal("Start.aspx", EvoAPI.Campaign.Script.StartPage);
+            Assert.Equal("/app", EvoAPI.Campaign.Script.Url);
+            Assert.Equal(5000, EvoAPI.Transaction.OriginatingContact.ContactId);
+            Assert.Equal("luis@example.com", EvoAPI.Transaction.OriginatingContact.Origin);
+            Assert.Equal(5000, Gestion.Transaccion.ContactoInicial.IdContacto);
+        }
+    }
+}
