@@ -498,7 +498,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
 										isc.Prioridad,
 										isc.AtributoSkill,
                                         isc.IdTimeZoneShift,
-                                        isc.Atributo_Segmento
+                                        isc.Atributo_Segmento AS atributo_Segmento
                                  FROM 
                                      CLIENTES c 
                                     INNER JOIN tbIdentidadSujetoCampanya AS isc ON isc.IDSUJETO = c.IDSUJETO AND isc.IDCAMPANYA = {idCampanya}

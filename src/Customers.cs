@@ -413,7 +413,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
 	                                    c.Apellido2 as LastName,
 	                                    c.Direccion as Address,
 	                                    c.Poblacion as City,
-	                                    c.CODIGO_POSTAL AS CodigoPostal,
+	                                    c.CODIGO_POSTAL AS ZIP,
 	                                    c.Provincia as State,
 	                                    c.Pais as Country,
 	                                    c.Telefono as Phone,	
@@ -441,20 +441,20 @@ namespace Zaltevan.Evolution.EvolutionLibrary
 	                                    c.Num2,
 	                                    c.Num3,
 										isc.Prioridad as Priority,
-										isc.AtributoSkill,
+										isc.AtributoSkill as SkillAttribute,
                                         isc.IdTimeZoneShift,
-                                        isc.Atributo_Segmento
+                                        isc.Atributo_Segmento as segment_Attribute
                                  FROM 
                                      CLIENTES c 
                                     INNER JOIN tbIdentidadSujetoCampanya AS isc ON isc.IDSUJETO = c.IDSUJETO AND isc.IDCAMPANYA = {campaignId}
                                     LEFT JOIN tbLocalizador AS l ON c.IDSUJETO = l.idSujeto 
                                 WHERE 
-                                    c.TELEFONO = ?locator? OR l.Localizador = ?locator? ";
+                                    c.TELEFONO = ?locator1? OR l.Localizador = ?locator2? ";
 
-                    // With Dapper, '?locator?' is its pseudo-positional syntax for ODBC. Both
-                    // occurrences are bound from the single locator property. The query matches
-                    // either the customer's main phone or any of the customer's locators.
-                    customers = conn.Query(sql, new { locator }).Select(customer => new Customer(customer)).ToList();
+                    // With Dapper, '?name?' is its pseudo-positional syntax for ODBC, and each
+                    // name can be bound once, so the locator is passed under two names. The query
+                    // matches either the customer's main phone or any of the customer's locators.
+                    customers = conn.Query(sql, new { locator1 = locator, locator2 = locator }).Select(customer => new Customer(customer)).ToList();
                 }
             }
             catch (Exception ex)
@@ -512,7 +512,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
 	                                    c.Email2,
 	                                    c.Movil as Cellular,
 	                                    c.Movil2 as Cellular2,
-	                                    c.FECHA_NACIMIENTO AS BirhDate,
+	                                    c.FECHA_NACIMIENTO AS BirthDate,
 	                                    c.FECHA_ALTA AS CreationDate,
 	                                    c.ID_IDIOMA AS LanguageId,
 	                                    c.Observaciones as Remarks,

@@ -52,3 +52,52 @@ namespace EvolutionLibrary.Tests
         }
     }
 }
+
+namespace EvolutionLibrary.Tests
+{
+    public class ContactDocumentTests
+    {
+        [Fact]
+        public void Contact_FieldsChannelTreatedAndDocument()
+        {
+            Web.Request(Web.Contact + "&IdContacto=5000");
+            Gestion.Init(System.Web.HttpContext.Current.Request.QueryString);
+            var contact = EvoAPI.Transaction.OriginatingContact;
+
+            Assert.Equal("ventas@example.com", contact.Target);
+            Assert.Equal("Email", contact.ChannelString);
+            Assert.False(contact.Treated);
+            contact.Treated = true;
+            Assert.Equal(1, System.Convert.ToInt32(Web.Scalar("SELECT bTreated FROM tbContactosDoc WHERE idContacto = 5000")));
+            Assert.True(Gestion.Transaccion.ContactoInicial.Tratado);
+            Gestion.Transaccion.ContactoInicial.Tratado = false;
+            Assert.Equal(0, System.Convert.ToInt32(Web.Scalar("SELECT bTreated FROM tbContactosDoc WHERE idContacto = 5000")));
+            Assert.Equal("Email", Gestion.Transaccion.ContactoInicial.CanalString);
+
+            var document = contact.Document;
+            Assert.Equal(900, document.IdDocument);
+            Assert.Equal("Consulta de precio", document.Subject);
+            Assert.Equal("text/plain", document.MimeType);
+            Assert.Equal(new System.DateTime(2026, 1, 2, 10, 0, 0), document.CreatedOn);
+            Assert.Null(document.ModifiedOn);
+            Assert.Equal("high", document.GetProperty("Priority"));
+            Assert.Equal("", document.GetProperty("NoExiste"));
+            Assert.Equal("Hola, ¿cuánto cuesta?", System.Text.Encoding.UTF8.GetString(document.Content));
+            Assert.Equal(document.Content.Length, document.ContentLen);
+        }
+
+        [Fact]
+        public void ChannelText_FallsBackToTheNumber()
+        {
+            Web.Request(Web.Contact.Replace("IdTrans=500", "IdTrans=501"));
+            EvoAPI.Init(System.Web.HttpContext.Current.Request.QueryString);
+            Assert.Equal(5003, EvoAPI.Transaction.OriginatingContact.ContactId);
+            Assert.Equal("Facebook_Messenger", EvoAPI.Transaction.OriginatingContact.ChannelString);
+
+            Web.Request(Web.Contact.Replace("IdTrans=500", "IdTrans=502"));
+            EvoAPI.Init(System.Web.HttpContext.Current.Request.QueryString);
+            Assert.Equal(-1, EvoAPI.Transaction.OriginatingContact.ContactId);
+            Assert.Equal("-1", EvoAPI.Transaction.OriginatingContact.ChannelString);
+        }
+    }
+}

@@ -227,6 +227,9 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models{
 
         internal List<CustomerAdditionalData> GetAdditionalData()
         {
+            // The list is what a page selects first, so it loads the data that an update needs.
+            if (!bLoaded)
+                Load();
             List<CustomerAdditionalData> toRet = new List<CustomerAdditionalData>();
 
             internalDic.Keys.ToList().ForEach(

@@ -143,6 +143,9 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 
         internal List<DatosAdicionalesCliente> GetDatosAdicionales()
         {
+            // The list is what a page selects first, so it loads the data that an update needs.
+            if (!bLoaded)
+                Load();
             var l = new List<DatosAdicionalesCliente>();
             // Keys are copied to a list so that the lookups do not iterate the live key
             // collection.

@@ -72,7 +72,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 	IdEstado AS StateId,
 	IdTipo AS TypeId,
 	Localizador AS LocatorValue,
-	Observaciones AS remarks,	                                    
+	Observaciones AS Remarks,	                                    
     IdFinal AS CallDispositionId,
 	nConsecutivos AS CallDispositionsConsecutive,
     bPrincipal AS IsMain

@@ -25,7 +25,8 @@ static class TopProxy
         while (true)
         {
             TcpClient client = listener.AcceptTcpClient();
-            var server = new TcpClient();
+            var server = new TcpClient { NoDelay = true };
+            client.NoDelay = true;
             try { server.Connect(IPAddress.Loopback, serverPort); }
             catch { client.Close(); continue; }
             Start(() => Copy(server.GetStream(), client.GetStream()), client, server);
@@ -78,8 +79,10 @@ static class TopProxy
             header[0] = (byte)length;
             header[1] = (byte)(length >> 8);
             header[2] = (byte)(length >> 16);
-            to.Write(header, 0, 4);
-            to.Write(payload, 0, length);
+            var packet = new byte[4 + length];
+            header.CopyTo(packet, 0);
+            payload.CopyTo(packet, 4);
+            to.Write(packet, 0, packet.Length);
         }
     }
 

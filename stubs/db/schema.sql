@@ -71,7 +71,8 @@ CREATE TABLE CAMPANYA (
   idSchedule DECIMAL(18,0)
 );
 
--- A condition matches a date when every filter set on it matches: 0 (or -1 for WeekDay) is no filter.
+-- A condition matches a date when every filter set on it matches: 0 (-1 for WeekDay, 1-7 for the weekday
+-- range) is no filter.
 CREATE TABLE tbScheduleConditions (
   idScheduleCondition BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
   idSchedule DECIMAL(18,0) NOT NULL,
@@ -80,7 +81,7 @@ CREATE TABLE tbScheduleConditions (
   TimeStart DATETIME NOT NULL, TimeFinish DATETIME NOT NULL,
   Month DECIMAL(2,0) NOT NULL DEFAULT 0, MonthStart DECIMAL(2,0) NOT NULL DEFAULT 0, MonthFinish DECIMAL(2,0) NOT NULL DEFAULT 0,
   MonthDay DECIMAL(2,0) NOT NULL DEFAULT 0, MonthDayStart DECIMAL(2,0) NOT NULL DEFAULT 0, MonthDayFinish DECIMAL(2,0) NOT NULL DEFAULT 0,
-  WeekDay DECIMAL(2,0) NOT NULL DEFAULT -1, WeekDayStart DECIMAL(2,0) NOT NULL DEFAULT 0, WeekDayFinish DECIMAL(2,0) NOT NULL DEFAULT 0
+  WeekDay DECIMAL(2,0) NOT NULL DEFAULT -1, WeekDayStart DECIMAL(2,0) NOT NULL DEFAULT 1, WeekDayFinish DECIMAL(2,0) NOT NULL DEFAULT 7
 );
 
 CREATE TABLE tbDatosCampanya (

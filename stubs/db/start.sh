@@ -26,6 +26,7 @@ user=root
 lower_case_table_names=1
 sql_mode=MSSQL
 skip-ssl
+skip-name-resolve
 [client]
 socket=$run/mariadb/mysqld.sock
 CNF

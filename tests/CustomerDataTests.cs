@@ -1,0 +1,59 @@
+using System.Linq;
+using System.Web;
+using Xunit;
+using Zaltevan.Evolution.EvolutionLibrary;
+using Zaltevan.Evolution.EvolutionLibrary.Models;
+
+namespace EvolutionLibrary.Tests
+{
+    public class CustomerDataTests
+    {
+        static void Init()
+        {
+            Web.Request(Web.Contact);
+            Gestion.Init(HttpContext.Current.Request.QueryString);
+        }
+
+        [Fact]
+        public void DicDatosCliente_SetSaveReload()
+        {
+            Init();
+            Assert.Equal("Azul", Gestion.Cliente.DatosCliente["Color"]);
+            Assert.Null(Gestion.Cliente.DatosCliente["NoExiste"]);
+            Gestion.Cliente.DatosCliente["Color"] = "Rojo";
+            Gestion.Cliente.DatosCliente["Deporte"] = new string('t', 300);
+            Gestion.Cliente.DatosCliente.Save();
+
+            Gestion.CargaCliente(1);
+            Assert.Equal("Rojo", Gestion.Cliente.DatosCliente["Color"]);
+            Assert.Equal(250, Gestion.Cliente.DatosCliente["Deporte"].Length);
+            Assert.Equal("Gato", EvoAPI.Customer.CustomerData["Mascota"]);
+        }
+
+        [Fact]
+        public void DicCustomerData_SetSaveReload()
+        {
+            Init();
+            EvoAPI.Customer.CustomerData["Idioma"] = "en";
+            EvoAPI.Customer.CustomerData.Save();
+            Assert.Equal("en", Web.Scalar("SELECT valor FROM tbDatosCliente WHERE idSujeto = 1 AND clave = 'Idioma'"));
+        }
+
+        [Fact]
+        public void AdditionalData_ListAndUpdateForTheCurrentCustomer()
+        {
+            Init();
+            // An update before the list (the select) has loaded the data is refused.
+            Assert.False(DatosAdicionalesCliente.UpdateDatosAdicionalesClienteActual(new DatosAdicionalesCliente { Clave = "Mascota", Valor = "Perro" }));
+            Assert.Contains(DatosAdicionalesCliente.GetDatosAdicionalesClienteActual(), d => d.Clave == "Mascota" && d.Valor == "Gato");
+            Assert.True(DatosAdicionalesCliente.UpdateDatosAdicionalesClienteActual(new DatosAdicionalesCliente { Clave = "Mascota", Valor = "Perro" }));
+            Assert.Equal("Perro", Web.Scalar("SELECT valor FROM tbDatosCliente WHERE idSujeto = 1 AND clave = 'Mascota'"));
+
+            Assert.False(CustomerAdditionalData.UpdateCurrentCustomerAdditionalData(new CustomerAdditionalData { Key = "Mascota", Value = "Gato" }));
+            Assert.Contains(CustomerAdditionalData.GetCurrentCustomerAdditionalData(), d => d.Key == "Mascota" && d.Value == "Perro");
+            Assert.True(CustomerAdditionalData.UpdateCurrentCustomerAdditionalData(new CustomerAdditionalData { Key = "Mascota", Value = "Gato" }));
+            Assert.Equal("Gato", CustomerAdditionalData.GetCurrentCustomerAdditionalData().Single(d => d.Key == "Mascota").Value);
+            Assert.Equal("Gato", Web.Scalar("SELECT valor FROM tbDatosCliente WHERE idSujeto = 1 AND clave = 'Mascota'"));
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Linq;
+using System.Web;
+using Xunit;
+using Zaltevan.Evolution.EvolutionLibrary;
+using Zaltevan.Evolution.EvolutionLibrary.Models;
+
+namespace EvolutionLibrary.Tests
+{
+    public class LocatorTests
+    {
+        [Fact]
+        public void CustomerLocators_InOrder()
+        {
+            Web.Request(Web.Contact);
+            Gestion.Init(HttpContext.Current.Request.QueryString);
+
+            var localizadores = Localizadores.GetLocalizadoresClienteActual();
+            Assert.Equal(new[] { "600111222", "911222333" }, localizadores.Select(l => l.LocalizadorValue));
+            Assert.True(localizadores[0].IsPrincipal);
+            Assert.Equal("Trabajo", localizadores[1].Observaciones);
+            Assert.Equal(2, localizadores[1].IdFinal);
+            Assert.Equal("955777888", Localizadores.GetLocalizadoresCliente(2).Single().LocalizadorValue);
+
+            var locators = Locators.GetLocatorsCurrentCostumer();
+            Assert.Equal(new[] { "600111222", "911222333" }, locators.Select(l => l.LocatorValue));
+            Assert.Equal(new[] { "Móvil", "Trabajo" }, locators.Select(l => l.Remarks));
+            Assert.True(locators[0].IsMain);
+            Assert.Equal(new long[] { 1, 2 }, locators.Select(l => l.Position));
+            Assert.Empty(Locators.GetCustomerLocators(3));
+        }
+    }
+}
