@@ -313,7 +313,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                             HttpContext.Current.Response.End();
                             break;
                         default:
-                            String url = string.Format("{0}/Final.aspx?idFinal={1}",
+                            String url = string.Format("{0}Final.aspx?idFinal={1}",
                                                                 Configuration.ScriptServerSysUrl,
                                                                 callDispositionId);
 

@@ -440,7 +440,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                 // ---------------------------
                 // if not optimal, only send thors parameters requiered
                 // ---------------------------
-                string url = string.Format("{0}/Final.aspx?idFinal={1}", Configuration.ScriptServerSysUrl, idFinal);
+                string url = string.Format("{0}Final.aspx?idFinal={1}", Configuration.ScriptServerSysUrl, idFinal);
                 url += tHoraProxContacto != null ? "&tProxContacto=" + tHoraProxContacto.Value.ToIAgentFormat() : "";
                 url += iIntervalo != null ? "&Intervalo=" + iIntervalo.Value : "";
                 url += iCuota != null ? "&Cuota=" + iCuota.Value : "";

@@ -101,3 +101,29 @@ namespace EvolutionLibrary.Tests
         }
     }
 }
+
+namespace EvolutionLibrary.Tests
+{
+    public class ForwardTests
+    {
+        [Fact]
+        public void DocumentForward_GivesANewTransactionCarryingTheData()
+        {
+            Web.Request(Web.Contact + "&IdContacto=5000");
+            Gestion.Init(System.Web.HttpContext.Current.Request.QueryString);
+
+            var response = EvoAPI.Transaction.OriginatingContact.Document.Forward(out long idTransaccion, 500, 10,
+                dicDataRecords: new System.Collections.Generic.Dictionary<string, string> { { "Motivo", "Reenvío" } });
+            Assert.True(response.result);
+            Assert.True(idTransaccion > 500);
+
+            // Contact 5001 has no document: the server refuses it with a cause.
+            Web.Request(Web.Contact);
+            Gestion.Init(System.Web.HttpContext.Current.Request.QueryString);
+            var refused = Gestion.Transaccion.ContactoInicial.Document.Forward(out long none, 500, 10);
+            Assert.False(refused.result);
+            Assert.Equal(-1, none);
+            Assert.Equal(4, refused.eCodigoCausa);
+        }
+    }
+}

@@ -15,14 +15,14 @@ namespace EvolutionLibrary.Tests
     /// <summary>A request with a query string and an InProc session, as a script page has it.</summary>
     static class Web
     {
-        public const string Contact = "IdSujeto=1&IdCampanya=10&IdAgente=7&IdSesionAgente=70&IdTrans=500&SentidoContacto=1&Localizador=600111222&Dnis=900100100";
+        public const string Contact = "IdSujeto=1&IdCampanya=10&IdAgente=7&IdSesionAgente=70&IdTrans=500&SentidoContacto=1&Localizador=600111222&Dnis=900100100&IdCallingDevice=600111222";
 
         static Web()
         {
             // Outside a host, Mono's System.Web replaces the settings reader with one that maps the
             // request's path to a web site; the test's own config file (Web.config's twin) is kept.
             var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            object testConfig = field.GetValue(null);
+            object testConfig = Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true);
             RuntimeHelpers.RunClassConstructor(typeof(HttpRuntime).TypeHandle);
             field.SetValue(null, testConfig);
         }

@@ -29,8 +29,9 @@ static class TopProxy
             client.NoDelay = true;
             try { server.Connect(IPAddress.Loopback, serverPort); }
             catch { client.Close(); continue; }
-            Start(() => Copy(server.GetStream(), client.GetStream()), client, server);
-            Start(() => CopyCommands(client.GetStream(), server.GetStream()), client, server);
+            NetworkStream fromClient = client.GetStream(), toServer = server.GetStream();
+            Start(() => Copy(toServer, fromClient), client, server);
+            Start(() => CopyCommands(fromClient, toServer), client, server);
         }
     }
 
@@ -38,7 +39,7 @@ static class TopProxy
     {
         new Thread(() =>
         {
-            try { pump(); } catch (IOException) { } catch (ObjectDisposedException) { }
+            try { pump(); } catch (Exception) { }
             a.Close();
             b.Close();
         }) { IsBackground = true }.Start();

@@ -13,6 +13,7 @@ run=${EVO_RUN_DIR:-$(cd "$here/../.." && pwd)/.run}
 port=${EVO_DB_PORT:-3407}
 proxy_port=${EVO_DB_PROXY_PORT:-3406}
 mkdir -p "$run/mariadb"
+run=$(cd "$run" && pwd)
 cnf=$run/mariadb/my.cnf
 cat > "$cnf" <<CNF
 [mysqld]
