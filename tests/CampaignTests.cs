@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Web;
 using Xunit;
 using Zaltevan.Evolution.EvolutionLibrary;
 using Zaltevan.Evolution.EvolutionLibrary.Models;
@@ -9,16 +8,10 @@ namespace EvolutionLibrary.Tests
 {
     public class CampaignTests
     {
-        static void Init(string query = Web.Contact)
-        {
-            Web.Request(query);
-            Gestion.Init(HttpContext.Current.Request.QueryString);
-        }
-
         [Fact]
         public void CallDispositions_FilteredByTextOrIdList()
         {
-            Init();
+            Web.Init();
             Assert.Equal(new long[] { 1, 3 }, Finales.GetFinalesCampanyaActual("1,3").Select(f => f.IdFinal).OrderBy(i => i));
             Assert.Equal(new long[] { 2, 3 }, Gestion.Campanya.Finales.In("2-3").Select(f => f.IdFinal).OrderBy(i => i));
             Assert.Equal(3, Finales.GetFinalesCampanyaActual(" ").Count);
@@ -34,7 +27,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void Calendar_IncludeAndExcludeConditions()
         {
-            Init(Web.Contact.Replace("IdCampanya=10", "IdCampanya=20"));
+            Web.Init(Web.Contact.Replace("IdCampanya=10", "IdCampanya=20"));
             DateTime monday = new DateTime(2026, 12, 14), saturday = new DateTime(2026, 12, 19), augustMonday = new DateTime(2026, 8, 3);
             var ten = DateTime.Today.AddHours(10);
             var eight = DateTime.Today.AddHours(20);
@@ -50,7 +43,7 @@ namespace EvolutionLibrary.Tests
             Assert.False(EvoAPI.Campaign.GetCampaignCalendarStatus(augustMonday, ten));
 
             // Campaign 10 has no schedule: always on.
-            Init();
+            Web.Init();
             Assert.True(Gestion.Campanya.IsCampaignOn(saturday, eight));
             Assert.True(EvoAPI.Campaign.GetCampaignCalendarStatus(augustMonday, eight));
         }
@@ -58,7 +51,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void CampaignData_ByName()
         {
-            Init();
+            Web.Init();
             Gestion.Campanya.GetDato("Producto", out string producto);
             Assert.Equal("Seguro hogar", producto);
             Gestion.Campanya.GetDato("NoExiste", out string none);

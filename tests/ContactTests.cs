@@ -60,8 +60,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void Contact_FieldsChannelTreatedAndDocument()
         {
-            Web.Request(Web.Contact + "&IdContacto=5000");
-            Gestion.Init(System.Web.HttpContext.Current.Request.QueryString);
+            Web.Init(Web.Contact + "&IdContacto=5000");
             var contact = EvoAPI.Transaction.OriginatingContact;
 
             Assert.Equal("ventas@example.com", contact.Target);
@@ -109,8 +108,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void DocumentForward_GivesANewTransactionCarryingTheData()
         {
-            Web.Request(Web.Contact + "&IdContacto=5000");
-            Gestion.Init(System.Web.HttpContext.Current.Request.QueryString);
+            Web.Init(Web.Contact + "&IdContacto=5000");
 
             var response = EvoAPI.Transaction.OriginatingContact.Document.Forward(out long idTransaccion, 500, 10,
                 dicDataRecords: new System.Collections.Generic.Dictionary<string, string> { { "Motivo", "Reenvío" } });
@@ -118,8 +116,7 @@ namespace EvolutionLibrary.Tests
             Assert.True(idTransaccion > 500);
 
             // Contact 5001 has no document: the server refuses it with a cause.
-            Web.Request(Web.Contact);
-            Gestion.Init(System.Web.HttpContext.Current.Request.QueryString);
+            Web.Init();
             var refused = Gestion.Transaccion.ContactoInicial.Document.Forward(out long none, 500, 10);
             Assert.False(refused.result);
             Assert.Equal(-1, none);

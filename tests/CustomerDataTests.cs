@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Web;
 using Xunit;
 using Zaltevan.Evolution.EvolutionLibrary;
 using Zaltevan.Evolution.EvolutionLibrary.Models;
@@ -8,16 +7,10 @@ namespace EvolutionLibrary.Tests
 {
     public class CustomerDataTests
     {
-        static void Init()
-        {
-            Web.Request(Web.Contact);
-            Gestion.Init(HttpContext.Current.Request.QueryString);
-        }
-
         [Fact]
         public void DicDatosCliente_SetSaveReload()
         {
-            Init();
+            Web.Init();
             Assert.Equal("Azul", Gestion.Cliente.DatosCliente["Color"]);
             Assert.Null(Gestion.Cliente.DatosCliente["NoExiste"]);
             Gestion.Cliente.DatosCliente["Color"] = "Rojo";
@@ -33,7 +26,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void DicCustomerData_SetSaveReload()
         {
-            Init();
+            Web.Init();
             EvoAPI.Customer.CustomerData["Idioma"] = "en";
             EvoAPI.Customer.CustomerData.Save();
             Assert.Equal("en", Web.Scalar("SELECT valor FROM tbDatosCliente WHERE idSujeto = 1 AND clave = 'Idioma'"));
@@ -42,7 +35,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void AdditionalData_ListAndUpdateForTheCurrentCustomer()
         {
-            Init();
+            Web.Init();
             // An update before the list (the select) has loaded the data is refused.
             Assert.False(DatosAdicionalesCliente.UpdateDatosAdicionalesClienteActual(new DatosAdicionalesCliente { Clave = "Mascota", Valor = "Perro" }));
             Assert.Contains(DatosAdicionalesCliente.GetDatosAdicionalesClienteActual(), d => d.Clave == "Mascota" && d.Valor == "Gato");

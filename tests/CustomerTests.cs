@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Web;
 using Xunit;
 using Zaltevan.Evolution.EvolutionLibrary;
 using Zaltevan.Evolution.EvolutionLibrary.Models;
@@ -9,16 +8,10 @@ namespace EvolutionLibrary.Tests
 {
     public class CustomerTests
     {
-        static void Init()
-        {
-            Web.Request(Web.Contact);
-            Gestion.Init(HttpContext.Current.Request.QueryString);
-        }
-
         [Fact]
         public void Cliente_SaveAndUpdateClienteActual_WriteBack()
         {
-            Init();
+            Web.Init();
             Gestion.CargaCliente(2);
             Assert.Equal("Marta", Gestion.Cliente.Nombre);
             Gestion.Cliente.Poblacion = "Cádiz";
@@ -39,7 +32,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void Customer_SaveAndUpdateCurrentCustomer_WriteBack()
         {
-            Init();
+            Web.Init();
             EvoAPI.LoadCustomer(3);
             Assert.Equal("Pedro", EvoAPI.Customer.Name);
             Assert.Equal(3, Gestion.Cliente.IdSujeto);
@@ -58,7 +51,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void CustomerZero_IsRefused_AndAnUnknownIdLoadsTheBlankCustomer()
         {
-            Init();
+            Web.Init();
             Gestion.CargaCliente(999);
             Assert.Equal(0, Gestion.Cliente.IdSujeto);
             Assert.Equal("?", Gestion.Cliente.Nombre);
@@ -77,7 +70,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void AltaCliente_CreatesWithAGeneratedOriginalId_UpdatesAnExistingOne_AndNeedsAName()
         {
-            Init();
+            Web.Init();
             string idOriginal = null;
             long id = Clientes.AltaCliente(10, "S1", ref idOriginal, "Nuevo", "Cliente", telefono: "611000111", tipId: 2, texto1: "extra", num1: 9);
             Assert.True(id > 3);
@@ -98,7 +91,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void CustomerCreation_CreatesWithAGeneratedOriginalId_AndNeedsAName()
         {
-            Init();
+            Web.Init();
             string originalId = "";
             long id = Customers.CustomerCreation(20, "EN", ref originalId, "New", "Customer", company: "ACME", preferredChannel: 1, remarks: "first");
             Assert.True(id > 3);
@@ -113,7 +106,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void CampaignCustomers_AllOrByLocator()
         {
-            Init();
+            Web.Init();
             Assert.Equal(new long[] { 1, 2 }, Clientes.GetClientesCampanyaActual().Select(c => c.IdSujeto).Where(i => i <= 3).OrderBy(i => i));
             // By main phone, and by a locator of tbLocalizador.
             var byPhone = Clientes.GetClientesPorCampanyaYLocalizador(10, "600333444").Single();

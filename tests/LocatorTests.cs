@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Web;
 using Xunit;
 using Zaltevan.Evolution.EvolutionLibrary;
 using Zaltevan.Evolution.EvolutionLibrary.Models;
@@ -11,8 +10,7 @@ namespace EvolutionLibrary.Tests
         [Fact]
         public void CustomerLocators_InOrder()
         {
-            Web.Request(Web.Contact);
-            Gestion.Init(HttpContext.Current.Request.QueryString);
+            Web.Init();
 
             var localizadores = Localizadores.GetLocalizadoresClienteActual();
             Assert.Equal(new[] { "600111222", "911222333" }, localizadores.Select(l => l.LocalizadorValue));

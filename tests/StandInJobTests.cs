@@ -64,8 +64,7 @@ namespace EvolutionLibrary.Tests
             Assert.Equal(60, TZ_Factory.GetCustomTZ("ES", "Europe/Madrid").UtcOffsetMinutes);
             Assert.Equal(new long[] { 2, 3, 4 }, TZ_Factory.GetCustomTZShiftList("ES", 4).Select(s => s.Id.Value()));
 
-            Web.Request(Web.Contact);
-            Gestion.Init(HttpContext.Current.Request.QueryString);
+            Web.Init();
             Assert.Equal("Europe/Madrid", Gestion.Cliente.TimeZone.OlsonName);
             Assert.Equal(2, EvoAPI.Customer.TimeZone.Id.Value());
         }

@@ -35,6 +35,13 @@ namespace EvolutionLibrary.Tests
             return HttpContext.Current = context;
         }
 
+        /// <summary>A request that starts the contact, as a script page's Page_Load does.</summary>
+        public static void Init(string query = Contact)
+        {
+            Request(query);
+            Zaltevan.Evolution.EvolutionLibrary.Gestion.Init(HttpContext.Current.Request.QueryString);
+        }
+
         public static object Scalar(string sql)
         {
             using (var connection = new OdbcConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
