@@ -16,9 +16,11 @@ namespace EvolutionLibrary.Tests
             Assert.Equal("Marta", Gestion.Cliente.Nombre);
             Gestion.Cliente.Poblacion = "Cádiz";
             Gestion.Cliente.Prioridad = 3;
+            Gestion.Cliente.TimeZone = TZ_Factory.GetCustomTZ("ES", "Atlantic/Canary");
             Assert.True(Gestion.Cliente.Save().IsOk);
             Assert.Equal("Cádiz", Web.Scalar("SELECT Poblacion FROM CLIENTES WHERE IdSujeto = 2"));
             Assert.Equal(3m, Web.Scalar("SELECT Prioridad FROM tbIdentidadSujetoCampanya WHERE IdSujeto = 2"));
+            Assert.Equal(3m, Web.Scalar("SELECT IdTimeZoneShift FROM tbIdentidadSujetoCampanya WHERE IdSujeto = 2"));
 
             var actual = Cliente.GetClienteActual();
             actual.Texto1 = "editado";

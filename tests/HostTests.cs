@@ -59,6 +59,17 @@ namespace EvolutionLibrary.Tests
             Assert.Equal(Avisos + HttpUtility.UrlEncode("The call disposition set to the transaction doesn't exists for the current campaign."), host.Location);
         }
 
+        [Theory]
+        [InlineData("code", "The anonimous customer information can not be stored in database (CustomerId = 0).")]
+        [InlineData("message", "The anonimous customer information can not be stored in database (CustomerId = 0).")]
+        [InlineData("exception", "Algo falló")]
+        public void ShowError_RedirectsToTheAvisosPageWithTheText(string kind, string text)
+        {
+            var host = new Host().Get("Error.aspx?" + Web.Contact + "&kind=" + kind);
+            Assert.Equal(302, host.Status);
+            Assert.Equal(Avisos + HttpUtility.UrlEncode(text), host.Location);
+        }
+
         [Fact]
         public void Resources_ListReadFillAndAttach()
         {
