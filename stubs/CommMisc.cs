@@ -48,7 +48,7 @@ namespace ZALTEVAN.Comun
 
         public long AsignarValorClave(long idTransaccion, string key, string value, out string sCodigoCausa, out string sCausa)
         {
-            if (!Check(started, "3", "Not connected", out sCodigoCausa, out sCausa)
+            if (!Connected(out sCodigoCausa, out sCausa)
                 || !Check(idTransaccion > 0, "1", "Transaction " + idTransaccion + " not found", out sCodigoCausa, out sCausa))
                 return -1;
             transactions.GetOrAdd(idTransaccion, id => new ConcurrentDictionary<string, string>())[key] = value;
@@ -89,7 +89,7 @@ namespace ZALTEVAN.Comun
             out long idTransaccion, out string sCodigoCausa, out string sCausa)
         {
             idTransaccion = -1;
-            if (!Check(started, "3", "Not connected", out sCodigoCausa, out sCausa)
+            if (!Connected(out sCodigoCausa, out sCausa)
                 || !Check(idDocument > 0, "4", "Document " + idDocument + " not found", out sCodigoCausa, out sCausa))
                 return -1;
             idTransaccion = Interlocked.Increment(ref lastTransactionId);
@@ -100,8 +100,13 @@ namespace ZALTEVAN.Comun
         private bool Find(long idTransaccion, out ConcurrentDictionary<string, string> values, out string sCodigoCausa, out string sCausa)
         {
             values = null;
-            return Check(started, "3", "Not connected", out sCodigoCausa, out sCausa)
+            return Connected(out sCodigoCausa, out sCausa)
                 && Check(transactions.TryGetValue(idTransaccion, out values), "1", "Transaction " + idTransaccion + " not found", out sCodigoCausa, out sCausa);
+        }
+
+        private bool Connected(out string sCodigoCausa, out string sCausa)
+        {
+            return Check(started, "3", "Not connected", out sCodigoCausa, out sCausa);
         }
 
         private bool Check(bool ok, string code, string cause, out string sCodigoCausa, out string sCausa)
