@@ -22,9 +22,9 @@ namespace EvolutionLibrary.Tests
             Assert.Equal(3m, Web.Scalar("SELECT Prioridad FROM tbIdentidadSujetoCampanya WHERE IdSujeto = 2"));
             Assert.Equal(3m, Web.Scalar("SELECT IdTimeZoneShift FROM tbIdentidadSujetoCampanya WHERE IdSujeto = 2"));
 
-            var actual = Cliente.GetClienteActual();
-            actual.Texto1 = "editado";
-            Assert.True(Cliente.UpdateClienteActual(actual));
+            // A bound form hands a new Cliente holding its values to a freshly loaded session customer.
+            Web.Init(Web.Contact.Replace("IdSujeto=1", "IdSujeto=2"));
+            Assert.True(Cliente.UpdateClienteActual(new Cliente { IdSujeto = 2, TipId = 1, IdOriginal = "ORIG-2", Nombre = "Marta", Apellido1 = "Ruiz", Texto1 = "editado" }));
             Assert.Equal("editado", Web.Scalar("SELECT Texto1 FROM CLIENTES WHERE IdSujeto = 2"));
             Gestion.CargaCliente(2);
             Assert.Equal("editado", Gestion.Cliente.Texto1);
@@ -44,9 +44,7 @@ namespace EvolutionLibrary.Tests
             Assert.Equal("Bilbao", Web.Scalar("SELECT Poblacion FROM CLIENTES WHERE IdSujeto = 3"));
             Assert.Equal(4m, Web.Scalar("SELECT Prioridad FROM tbIdentidadSujetoCampanya WHERE IdSujeto = 3"));
 
-            var current = Customer.GetCurrentCustomer();
-            current.Text2 = "edited";
-            Assert.True(Customer.UpdateCurrentCustomer(current));
+            Assert.True(Customer.UpdateCurrentCustomer(new Customer { CustomerId = 3, TipId = 1, OriginalId = "ORIG-3", Name = "Pedro", SecondName = "Gil", Text2 = "edited" }));
             Assert.Equal("edited", Web.Scalar("SELECT Texto2 FROM CLIENTES WHERE IdSujeto = 3"));
         }
 

@@ -816,6 +816,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             if (MySession.Cliente != null)
             {
                 MySession.Cliente.Load(cliente);
+                MySession.Cliente.dirtyClientes = MySession.Cliente.dirtyIsc = true;
                 return MySession.Cliente.Save().IsOk;
             }
             return false;

@@ -1487,12 +1487,11 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
         [DataObjectMethod(DataObjectMethodType.Update, true)]
         public static bool UpdateCurrentCustomer(Customer customer)
         {
-            // The session customer is overwritten and then saved. Load does not set the dirty
-            // flags, so the save writes only if the session instance was already dirty or
-            // OriginalId changed.
+            // The session customer is overwritten, marked dirty for both tables and then saved.
             if (MySession.Customer != null)
             {
                 MySession.Customer.Load(customer);
+                MySession.Customer.dirtyClientes = MySession.Customer.dirtyIsc = true;
                 return MySession.Customer.Save().IsOk;
             }
             return false;
