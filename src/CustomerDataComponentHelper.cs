@@ -24,6 +24,12 @@ namespace Zaltevan.Evolution.EvolutionLibrary
 
         public static void SaveCustomerData()
         {
+            foreach (ICustomerDataComponent c in SearchICustomerDataComponent(((System.Web.UI.Control)System.Web.HttpContext.Current.Handler).Controls))
+            {
+                c.saveKey();
+            }
+            EvoAPI.Customer.Save();
+            EvoAPI.Customer.CustomerData.Save();
             Zaltevan.Evolution.EvolutionLibrary.DatoClienteComponentHelper.GuardaDatosCliente();
         }
     }
