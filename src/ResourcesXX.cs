@@ -203,6 +203,37 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                 .Replace(Tags.Cliente.Num1, Convert.ToString(Gestion.Cliente.Num1))
                 .Replace(Tags.Cliente.Num2, Convert.ToString(Gestion.Cliente.Num2))
                 .Replace(Tags.Cliente.Num3, Convert.ToString(Gestion.Cliente.Num3));
+            //Customer
+            s
+                .Replace(Tags.Customer.CustomerId, Convert.ToString(EvoAPI.Customer.CustomerId))
+                .Replace(Tags.Customer.OriginalId, EvoAPI.Customer.OriginalId)
+                .Replace(Tags.Customer.Name, EvoAPI.Customer.Name)
+                .Replace(Tags.Customer.SecondName, EvoAPI.Customer.SecondName)
+                .Replace(Tags.Customer.LastName, EvoAPI.Customer.LastName)
+                .Replace(Tags.Customer.Address, EvoAPI.Customer.Address)
+                .Replace(Tags.Customer.City, EvoAPI.Customer.City)
+                .Replace(Tags.Customer.ZIPCode, EvoAPI.Customer.ZIPCode)
+                .Replace(Tags.Customer.State, EvoAPI.Customer.State)
+                .Replace(Tags.Customer.Country, EvoAPI.Customer.Country)
+                .Replace(Tags.Customer.Phone, EvoAPI.Customer.Phone)
+                .Replace(Tags.Customer.Phone2, EvoAPI.Customer.Phone2)
+                .Replace(Tags.Customer.Fax, EvoAPI.Customer.Fax)
+                .Replace(Tags.Customer.Email, EvoAPI.Customer.Email)
+                .Replace(Tags.Customer.Email2, EvoAPI.Customer.Email2)
+                .Replace(Tags.Customer.Cellular, EvoAPI.Customer.Cellular)
+                .Replace(Tags.Customer.Cellular2, EvoAPI.Customer.Cellular2)
+                .Replace(Tags.Customer.BirthDate, Convert.ToString(EvoAPI.Customer.BirthDate))
+                .Replace(Tags.Customer.Remarks, EvoAPI.Customer.Remarks)
+                .Replace(Tags.Customer.PersonalId, EvoAPI.Customer.PersonalId)
+                .Replace(Tags.Customer.CompleteName, EvoAPI.Customer.FullName)
+                .Replace(Tags.Customer.Company, EvoAPI.Customer.Company)
+                .Replace(Tags.Customer.Gender, EvoAPI.Customer.Gender)
+                .Replace(Tags.Customer.Text1, EvoAPI.Customer.Text1)
+                .Replace(Tags.Customer.Text2, EvoAPI.Customer.Text2)
+                .Replace(Tags.Customer.Text3, EvoAPI.Customer.Text3)
+                .Replace(Tags.Customer.Num1, Convert.ToString(EvoAPI.Customer.Num1))
+                .Replace(Tags.Customer.Num2, Convert.ToString(EvoAPI.Customer.Num2))
+                .Replace(Tags.Customer.Num3, Convert.ToString(EvoAPI.Customer.Num3));
             //Agente
             s
                 .Replace(Tags.Agente.Nombre, Gestion.Agente.Nombre)

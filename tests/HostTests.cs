@@ -81,6 +81,7 @@ namespace EvolutionLibrary.Tests
             Assert.Equal("Estimado Luis Pérez: le atiende Ana (Ventas, Campaña de ventas). Llamada de 600111222 a 900100100, contacto luis@example.com, asunto Consulta de precio, mascota Gato.", lines["string"].TrimEnd());
             Assert.Equal(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../site/res/carta.txt")).Length.ToString(), lines["bytes"]);
             Assert.Equal("0", lines["missing"]);
+            Assert.Equal("Dear Luis Pérez of Madrid (Astilleros Ría), 42, Ventas", lines["customer"]);
             Assert.Equal("Luis_Ana", lines["name"]);
             Assert.Equal("2 True True False", lines["attachments"]);
         }

@@ -12,13 +12,13 @@ INSERT INTO tbAgente (IdAgente, Nombre, Apellido1, Apellido2, Dni, Login, idtipo
   (7, 'Ana', 'García', 'López', '12345678Z', 'agarcia', 2, '7001', 'ana@example.com', 'supervisor');
 INSERT INTO SesionAgente (IdSesionAgente, IdAgente, IdPuestoTrabajo) VALUES (70, 7, 33);
 INSERT INTO CLIENTES (IdSujeto, TipId, IdOriginal, Nombre, Apellido1, Apellido2, Direccion, Poblacion, CODIGO_POSTAL, Provincia, Pais,
-    Telefono, Email, FECHA_NACIMIENTO, ID_IDIOMA, Observaciones, LOCALIZABLE_DESDE, LOCALIZABLE_HASTA, sDNI, cSexo, Num1) VALUES
+    Telefono, Email, FECHA_NACIMIENTO, ID_IDIOMA, Observaciones, LOCALIZABLE_DESDE, LOCALIZABLE_HASTA, sDNI, cSexo, sEmpresa, Num1) VALUES
   (1, 1, 'ORIG-1', 'Luis', 'Pérez', 'Martín', 'Calle Mayor 1', 'Madrid', '28001', 'Madrid', 'España',
-    '600111222', 'luis@example.com', '1980-05-17', 1, 'Cliente preferente', 900, 2100, '00000001R', 'M', 42),
+    '600111222', 'luis@example.com', '1980-05-17', 1, 'Cliente preferente', 900, 2100, '00000001R', 'M', 'Astilleros Ría', 42),
   (2, 1, 'ORIG-2', 'Marta', 'Ruiz', NULL, NULL, 'Sevilla', NULL, NULL, NULL,
-    '600333444', NULL, NULL, NULL, NULL, NULL, NULL, NULL, 'F', NULL),
+    '600333444', NULL, NULL, NULL, NULL, NULL, NULL, NULL, 'F', NULL, NULL),
   (3, 1, 'ORIG-3', 'Pedro', 'Gil', NULL, NULL, NULL, NULL, NULL, NULL,
-    '600555666', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
+    '600555666', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 INSERT INTO tbIdentidadSujetoCampanya (IdSujeto, IdCampanya, Prioridad, AtributoSkill, IdTimeZoneShift, Atributo_Segmento) VALUES
   (1, 10, 5, 'vip', 2, 'A'), (2, 10, 0, NULL, NULL, 'B'), (3, 20, 0, NULL, NULL, NULL);
 INSERT INTO tbLocalizador (IdSujeto, nOrden, IdEstado, IdTipo, Localizador, Observaciones, IdFinal, nConsecutivos, bPrincipal) VALUES

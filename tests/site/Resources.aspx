@@ -14,6 +14,7 @@
         Response.Write("string=" + ResourcesXX.GetResourceString("~/res", "carta.txt") + "\n");
         Response.Write("bytes=" + ResourcesXX.GetResource("~/res", "carta.txt").Length + "\n");
         Response.Write("missing=" + ResourcesXX.GetResource("~/res", "nada.txt").Length + "\n");
+        Response.Write("customer=" + ResourcesXX.ReplaceTags("Dear #CUSTOMER_NAME# #CUSTOMER_SECONDNAME# of #CUSTOMER_CITY# (#CLIENTE_COMPANY#), #CUSTOMER_NUM1#, #CAMPAIGN_NAME#") + "\n");
         Response.Write("name=" + ResourcesXX.ReplaceResourceNameTags("#CLIENTE_NOMBRE#_#AGENTE_NOMBRE#.pdf") + "\n");
         var mail = new MailMessage();
         mail.Attachments.Add("~/res/carta.txt");
