@@ -14,6 +14,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary
 {
     public static class EvoAPI
     {
+        // One per request thread, so requests that run Init at the same time keep their own parameters.
+        [ThreadStatic]
         private static NameValueCollection _queryString;
 
         [EditorBrowsable(EditorBrowsableState.Never)]

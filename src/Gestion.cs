@@ -14,6 +14,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary
 {
     public static class Gestion
     {
+        // One per request thread, so requests that run Init at the same time keep their own parameters.
+        [ThreadStatic]
         private static System.Collections.Specialized.NameValueCollection _queryString;
 
         /// <summary>

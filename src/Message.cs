@@ -25,14 +25,15 @@ namespace Zaltevan.Evolution.EvolutionLibrary
         /// <returns>Devuelve la cadena msg formateada a su contenido y con una longitud inferior a 2000</returns>
         private static string PrepareMessage(string msg)
         {
-            msg = HttpUtility.UrlEncode(msg);
-
-            if (!string.IsNullOrEmpty(msg) && msg.Length > 2000)
+            if (!string.IsNullOrEmpty(msg) && HttpUtility.UrlEncode(msg).Length > 2000)
             {
-                //message is too long, truncate it...
-                msg = msg.Substring(0, 2000) + HttpUtility.UrlEncode("...");
+                //message is too long, truncate it at whole characters, so no escape is split...
+                int len = 0, encoded = 0;
+                while (encoded + HttpUtility.UrlEncode(msg.Substring(len, 1)).Length <= 2000)
+                    encoded += HttpUtility.UrlEncode(msg.Substring(len++, 1)).Length;
+                msg = msg.Substring(0, len) + "...";
             }
-            return msg;
+            return HttpUtility.UrlEncode(msg);
         }
 
         /// <summary>

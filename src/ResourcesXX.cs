@@ -362,8 +362,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary
 
 
         /// <summary>
-        /// Reads a whole file into memory and returns an empty array on any error. Only one Read
-        /// call is made, so the array fills from what that call returns.
+        /// Reads a whole file into memory and returns an empty array on any error. Read is called
+        /// until the array is full or the file ends.
         /// </summary>
         public static byte[] GetResource(string fullFileName)
         {
@@ -373,9 +373,10 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                 using (var fs = File.OpenRead(fullFileName))
                 {
                     b = new byte[fs.Length];
-                    // The cast limits the read length to int range, so files of 2 GB or more are
-                    // not read whole.
-                    fs.Read(b, 0, (int)fs.Length);
+                    // A Read may return fewer bytes than asked, so it is repeated for the rest.
+                    int read = 0, n;
+                    while (read < b.Length && (n = fs.Read(b, read, b.Length - read)) > 0)
+                        read += n;
                 }
 
                 return b;

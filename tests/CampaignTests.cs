@@ -22,13 +22,19 @@ namespace EvolutionLibrary.Tests
             Assert.Equal(new long[] { 2 }, CallDispositions.GetCallDispositionsCurrentCampaign("2").Select(c => c.CallDispositionId));
             Assert.Equal(new long[] { 1, 2 }, EvoAPI.Campaign.CallDispositions.In(new System.Collections.Generic.List<long> { 1, 2, 9 }).Select(c => c.CallDispositionId).OrderBy(i => i));
             Assert.Equal(1, EvoAPI.Campaign.CallDispositions.Single(c => c.CallDispositionId == 3).LocatorsManagement);
+
+            // A range with no forward step, or one that reaches Int64.MaxValue, ends.
+            var finales = Gestion.Campanya.Finales;
+            var ranges = System.Threading.Tasks.Task.Run(() => finales.In("1:0:3,9223372036854775806:1:9223372036854775807"));
+            Assert.True(ranges.Wait(5000));
+            Assert.Empty(ranges.Result);
         }
 
         [Fact]
         public void Calendar_IncludeAndExcludeConditions()
         {
             Web.Init(Web.Contact.Replace("IdCampanya=10", "IdCampanya=20"));
-            DateTime monday = new DateTime(2026, 12, 14), saturday = new DateTime(2026, 12, 19), augustMonday = new DateTime(2026, 8, 3);
+            DateTime monday = new DateTime(2026, 12, 14), saturday = new DateTime(2026, 12, 19), sunday = new DateTime(2026, 12, 20), augustMonday = new DateTime(2026, 8, 3);
             var ten = DateTime.Today.AddHours(10);
             var eight = DateTime.Today.AddHours(20);
 
@@ -37,6 +43,8 @@ namespace EvolutionLibrary.Tests
             Assert.False(Gestion.Campanya.IsCampaignOn(monday, eight));
             Assert.False(Gestion.Campanya.IsCampaignOn(saturday, ten));
             Assert.False(Gestion.Campanya.IsCampaignOn(augustMonday, ten));
+            Assert.False(Gestion.Campanya.IsCampaignOn(augustMonday, null));
+            Assert.True(Gestion.Campanya.IsCampaignOn(sunday, ten));
 
             Assert.True(EvoAPI.Campaign.GetCampaignCalendarStatus(monday, ten));
             Assert.False(EvoAPI.Campaign.GetCampaignCalendarStatus(saturday, ten));

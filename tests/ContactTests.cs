@@ -33,6 +33,11 @@ namespace EvolutionLibrary.Tests
             Assert.Equal("ana@example.com", EvoAPI.Agent.Email);
             Assert.Equal(5001, EvoAPI.Transaction.OriginatingContact.ContactId);
             Assert.Equal(3, EvoAPI.Campaign.CallDispositions.Count);
+
+            // An agent whose type is NULL gets type -1.
+            Web.Init(Web.Contact.Replace("IdAgente=7", "IdAgente=8"));
+            Assert.Equal(-1, Gestion.Agente.Tipo);
+            Assert.Equal(-1, EvoAPI.Agent.Type);
         }
 
         [Fact]
@@ -72,6 +77,15 @@ namespace EvolutionLibrary.Tests
             Gestion.Transaccion.ContactoInicial.Tratado = false;
             Assert.Equal(0, System.Convert.ToInt32(Web.Scalar("SELECT bTreated FROM tbContactosDoc WHERE idContacto = 5000")));
             Assert.Equal("Email", Gestion.Transaccion.ContactoInicial.CanalString);
+
+            // Clearing the flag on contacts not read yet writes it, whatever the field held.
+            Web.Scalar("UPDATE tbContactosDoc SET bTreated = 1 WHERE idContacto = 5000");
+            Web.Init(Web.Contact + "&IdContacto=5000");
+            EvoAPI.Transaction.OriginatingContact.Treated = false;
+            Assert.Equal(0, System.Convert.ToInt32(Web.Scalar("SELECT bTreated FROM tbContactosDoc WHERE idContacto = 5000")));
+            Web.Scalar("UPDATE tbContactosDoc SET bTreated = 1 WHERE idContacto = 5000");
+            Gestion.Transaccion.ContactoInicial.Tratado = false;
+            Assert.Equal(0, System.Convert.ToInt32(Web.Scalar("SELECT bTreated FROM tbContactosDoc WHERE idContacto = 5000")));
 
             var document = contact.Document;
             Assert.Equal(900, document.IdDocument);

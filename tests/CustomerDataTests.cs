@@ -30,6 +30,12 @@ namespace EvolutionLibrary.Tests
             EvoAPI.Customer.CustomerData["Idioma"] = "en";
             EvoAPI.Customer.CustomerData.Save();
             Assert.Equal("en", Web.Scalar("SELECT valor FROM tbDatosCliente WHERE idSujeto = 1 AND clave = 'Idioma'"));
+
+            // A key over 40 characters is kept under its first 40, set again and read back.
+            string longKey = new string('k', 45);
+            EvoAPI.Customer.CustomerData[longKey] = "first";
+            EvoAPI.Customer.CustomerData[longKey] = "second";
+            Assert.Equal("second", EvoAPI.Customer.CustomerData[longKey]);
         }
 
         [Fact]

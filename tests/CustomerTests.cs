@@ -44,8 +44,9 @@ namespace EvolutionLibrary.Tests
             Assert.Equal("Bilbao", Web.Scalar("SELECT Poblacion FROM CLIENTES WHERE IdSujeto = 3"));
             Assert.Equal(4m, Web.Scalar("SELECT Prioridad FROM tbIdentidadSujetoCampanya WHERE IdSujeto = 3"));
 
-            Assert.True(Customer.UpdateCurrentCustomer(new Customer { CustomerId = 3, TipId = 1, OriginalId = "ORIG-3", Name = "Pedro", SecondName = "Gil", Text2 = "edited" }));
+            Assert.True(Customer.UpdateCurrentCustomer(new Customer { CustomerId = 3, TipId = 1, OriginalId = "ORIG-3", Name = "Pedro", SecondName = "Gil", SecondLastName = "Soto", Text2 = "edited" }));
             Assert.Equal("edited", Web.Scalar("SELECT Texto2 FROM CLIENTES WHERE IdSujeto = 3"));
+            Assert.Equal("Soto", Web.Scalar("SELECT Apellido2 FROM CLIENTES WHERE IdSujeto = 3"));
         }
 
         [Fact]

@@ -17,7 +17,10 @@ namespace EvolutionLibrary.Tests
             Assert.True(localizadores[0].IsPrincipal);
             Assert.Equal("Trabajo", localizadores[1].Observaciones);
             Assert.Equal(2, localizadores[1].IdFinal);
-            Assert.Equal("955777888", Localizadores.GetLocalizadoresCliente(2).Single().LocalizadorValue);
+            // Customer 2's locator has no call disposition (NULL).
+            var casa = Localizadores.GetLocalizadoresCliente(2).Single();
+            Assert.Equal("955777888", casa.LocalizadorValue);
+            Assert.Null(casa.IdFinal);
 
             var locators = Locators.GetLocatorsCurrentCostumer();
             Assert.Equal(new[] { "600111222", "911222333" }, locators.Select(l => l.LocatorValue));
@@ -25,6 +28,9 @@ namespace EvolutionLibrary.Tests
             Assert.True(locators[0].IsMain);
             Assert.Equal(new long[] { 1, 2 }, locators.Select(l => l.Position));
             Assert.Empty(Locators.GetCustomerLocators(3));
+            var home = Locators.GetCustomerLocators(2).Single();
+            Assert.Equal("955777888", home.LocatorValue);
+            Assert.Null(home.CallDispositionId);
         }
     }
 }

@@ -135,9 +135,9 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Comm
                         Trace($"ZaltevanCommMiscWrapper:Start() 1 Exception throw: {exStart.ToString()}");
                         if (m_xComm != null)
                         {
-                            // A failed start stops the half-open connection. m_xComm stays set, so
-                            // CheckComm will not retry until Stop or Start runs again.
-                            m_xComm.Stop();
+                            // A failed start stops and releases the half-open connection, so the
+                            // next CheckComm starts a new one.
+                            Stop();
                         }
                         throw;
                     }

@@ -55,11 +55,12 @@ namespace Zaltevan.Evolution.EvolutionLibrary.ExtensionMethods
                     Int64 valorMin = Int64.TryParse(strValores[0], out aux) ? aux : 0;
                     Int64 valorInc = Int64.TryParse(strValores[1], out aux) ? aux : 1;
                     Int64 valorMax = Int64.TryParse(strValores[2], out aux) ? aux : 0;
-                    // An increment of 0 or less never reaches the maximum, so the loop does not
-                    // end.
-                    for (Int64 i = valorMin; i <= valorMax; i = i + valorInc)
+                    // An increment of 0 or less gives no values, and the loop stops before the
+                    // next value would pass Int64.MaxValue.
+                    for (Int64 i = valorMin; valorInc > 0 && i <= valorMax; i = i + valorInc)
                     {
                         list.Add(i);
+                        if (i > Int64.MaxValue - valorInc) break;
                     }
                 }
             }

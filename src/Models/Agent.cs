@@ -164,7 +164,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 
         /// <summary>
         /// agentId and type are taken as decimal because the database returns numeric columns that
-        /// way. For example, type 3.0m becomes 3. A DBNull type becomes -1.
+        /// way. For example, type 3.0m becomes 3. A DBNull or null type becomes -1.
         /// </summary>
         internal void Load(decimal agentId, object name, object secondName, object lastName, object personalId, object type, object login, object loginAcd, long idAgentSession, object email, object credentials)
         {
@@ -173,7 +173,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             SecondName = secondName != DBNull.Value ? (string)secondName : null;
             this.lastName = lastName != DBNull.Value ? (string)lastName : null;
             PersonalId = personalId != DBNull.Value ? (string)personalId : null;
-            Type = type != DBNull.Value ? (int)(decimal)type : -1;
+            Type = type != DBNull.Value && type != null ? (int)(decimal)type : -1;
             Login = login != DBNull.Value ? (string)login : null;
             LoginAcd = loginAcd != DBNull.Value ? (string)loginAcd : null;
             Session = new AgentSession(idAgentSession);

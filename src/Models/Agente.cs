@@ -102,8 +102,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             this.Apellido1 = apellido1 == DBNull.Value ? null : (string)apellido1;
             this.Apellido2 = apellido2 == DBNull.Value ? null : (string)apellido2;
             this.Dni = dni == DBNull.Value ? null : (string)dni;
-            // A null tipo becomes -1, the same value the default agent uses.
-            this.Tipo = tipo == DBNull.Value ? -1 : (int)(decimal)tipo;
+            // A null tipo, DBNull or null, becomes -1, the same value the default agent uses.
+            this.Tipo = tipo == DBNull.Value || tipo == null ? -1 : (int)(decimal)tipo;
             this.Login = login == DBNull.Value ? null : (string)login;
             this.LoginAcd = loginAcd == DBNull.Value ? null : (string)loginAcd;
 

@@ -76,8 +76,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
                 LoadDefaultArgumentario();
                 return;
             }
-            // PaginaInicio is not copied and is reset to null.
-            Load(argumentario.IdArgumentario, argumentario.Url);
+            Load(argumentario.IdArgumentario, argumentario.Url, argumentario.PaginaInicio);
         }
 
         internal void Load(long idArgumentario, string url, string paginaInicio = null)

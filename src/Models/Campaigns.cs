@@ -240,6 +240,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             Description = description;
             Type = type;
             ScriptId = scriptId;
+            // The calendar is reloaded for the new id on the next status check.
+            _bScheduleConditionsLoaded = false;
         }
 
         /// <summary>

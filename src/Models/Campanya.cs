@@ -260,8 +260,9 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             Descripcion = descripcion;
             Tipo = tipo;
             // Assigned through the property so any cached Argumentario from a previous id is
-            // discarded.
+            // discarded; the schedule is reloaded for the new id on the next IsCampaignOn.
             IdArgumentario = idArgumentario;
+            _bScheduleConditionsLoaded = false;
         }
 
         /// <summary>

@@ -139,7 +139,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             {
                 // Writing the value it already holds issues no update, and this comparison may
                 // trigger a lazy load first.
-                if (_treated != value)
+                if (Treated != value)
                 {
                     try
                     {
@@ -356,6 +356,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             this.Target = target;
             // Only positive document ids build a real Document; -1 or 0 give an empty one.
             this.Document = idDocument > 0 ? new Document(idDocument, subject) : new Document();
+            _contactLoaded = true;
         }
 
         #endregion Functionality

@@ -95,9 +95,9 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             }
             set
             {
-                // Skips the round trip when nothing changes. If the contact was never loaded, this
-                // compares against the default false, not the stored value.
-                if (_tratado == value)
+                // Skips the round trip when nothing changes. If the contact was never loaded, the
+                // getter loads the stored value first.
+                if (Tratado == value)
                     return;
                 try
                 {
@@ -312,6 +312,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             Destino = destino;
             // Only positive ids count as a real document; 0 and -1 both give an empty Document.
             Document = idDocument > 0 ? new Document(idDocument, subject) : new Document();
+            _contactoLoaded = true;
         }
         #endregion
 

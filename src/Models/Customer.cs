@@ -908,7 +908,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             if (customer != null)
             {
                 Load(customer.CustomerId, customer.TipId, customer.OriginalId, customer.Name, customer.SecondName,
-                customer.LastName, customer.Address, customer.City, customer.ZIPCode, customer.State, customer.Country,
+                customer.SecondLastName, customer.Address, customer.City, customer.ZIPCode, customer.State, customer.Country,
                 customer.Phone, customer.Phone2, customer.Fax, customer.Email, customer.Email2, customer.Cellular,
                 customer.Cellular2, customer.BirthDate, customer.CreationDate, customer.LanguageId, customer.Remarks,
                 customer.CallFrom, customer.CallUntil, customer.PersonalId, customer.FullName, customer.Company,

@@ -138,8 +138,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models{
 				try
 				{
 					// A missing key throws KeyNotFoundException, which is caught, so an absent key
-					// reads as null.
-					return Convert.ToString(internalDic[s].Value);
+					// reads as null. The key is cut as it was when stored.
+					return Convert.ToString(internalDic[StringExtensionMethods.Substring(s, keyMaxLen)].Value);
 				}
 				catch
 				{
@@ -153,17 +153,19 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models{
 				
 				try
 				{
-					// The lookup uses the untruncated key but the insert stores a truncated one.
-					// With a 45-character key, each set misses the lookup and tries to add the
-					// 40-character prefix; after the first time that Add throws on the duplicate
-					// and the catch discards the value.
+					// The key is cut to keyMaxLen before the lookup, so a longer key finds the entry
+					// that an earlier set stored under its prefix.
+					s = StringExtensionMethods.Substring(s, keyMaxLen);
 					if (internalDic.ContainsKey(s))
 						internalDic[s].Value = StringExtensionMethods.Substring(value, valueMaxLen);
 					else
                         internalDic.Add(StringExtensionMethods.Substring(s, keyMaxLen), new CustomerData(StringExtensionMethods.Substring(value, valueMaxLen)) { bChanged = bLoaded });
 				}
-				catch
-				{ }
+				catch (Exception e)
+				{
+					Traces.Error(e);
+					throw;
+				}
 			}
 		}
 
@@ -184,22 +186,24 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models{
 			{
                 DataTable tableResults = new DataTable();
 
-                OdbcConnection connection = new OdbcConnection(Configuration.EvolutionDbConnectionString);
-				connection.Open();
+                using (OdbcConnection connection = new OdbcConnection(Configuration.EvolutionDbConnectionString))
+                {
+					connection.Open();
 
-                OdbcCommand selectCmd = new OdbcCommand { 
-                    CommandText = "Select [clave],[valor] from tbDatosCliente where [idSujeto]=?", 
-                    Connection = connection, 
-                    CommandType = CommandType.Text
-                };
-                selectCmd.Parameters.Add("@idSujeto", OdbcType.Numeric).Value = this.CustomerId;
-                OdbcDataAdapter sda = new OdbcDataAdapter(selectCmd);
-                sda.Fill(tableResults);
+                    OdbcCommand selectCmd = new OdbcCommand { 
+                        CommandText = "Select [clave],[valor] from tbDatosCliente where [idSujeto]=?", 
+                        Connection = connection, 
+                        CommandType = CommandType.Text
+                    };
+                    selectCmd.Parameters.Add("@idSujeto", OdbcType.Numeric).Value = this.CustomerId;
+                    OdbcDataAdapter sda = new OdbcDataAdapter(selectCmd);
+                    sda.Fill(tableResults);
 				
-				foreach (DataRow customDataRow in tableResults.Rows)
-                    Add(Convert.ToString(customDataRow["clave"]), new CustomerData(Convert.ToString(customDataRow["valor"])));
+					foreach (DataRow customDataRow in tableResults.Rows)
+                        Add(Convert.ToString(customDataRow["clave"]), new CustomerData(Convert.ToString(customDataRow["valor"])));
 				
-				connection.Close();
+					connection.Close();
+                }
 				// Set only after every row is added, so a failed load leaves bLoaded false and the
 				// next indexer access tries again.
 				bLoaded = true;

@@ -51,7 +51,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
                 // into null.
                 try
                 {
-                    return Convert.ToString(internalDic[s].Value);
+                    // The key is cut as it was when stored.
+                    return Convert.ToString(internalDic[StringExtensionMethods.Substring(s, keyMaxLen)].Value);
                 }
                 catch
                 {
@@ -62,10 +63,13 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             {
                 if(!bLoaded)
                     Load();
-                // Any failure while setting, such as a null key, is swallowed, so the assignment
-                // is silently lost.
+                // Any failure while setting, such as a null key, is traced and rethrown to the
+                // caller.
                 try
                 {
+                    // The key is cut to keyMaxLen before the lookup, so a longer key finds the
+                    // entry that an earlier set stored under its prefix.
+                    s = StringExtensionMethods.Substring(s, keyMaxLen);
                     // Values are cut to valueMaxLen characters, the same limit declared for Valor
                     // on DatosAdicionalesCliente.
                     if(internalDic.ContainsKey(s))
@@ -73,8 +77,10 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
                     else
                         internalDic.Add(StringExtensionMethods.Substring(s, keyMaxLen), new DatoCliente(StringExtensionMethods.Substring(value, valueMaxLen)) { bChanged = bLoaded});
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Traces.Error(ex);
+                    throw;
                 }
             }
         }
@@ -101,19 +107,21 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             try
             {
                 DataTable dt = new DataTable();
-                var conn = new System.Data.Odbc.OdbcConnection(Configuration.EvolutionDbConnectionString);
-                conn.Open();
-                // IdSujeto is a long, so concatenating it can only produce digits and a sign.
-                var cmd = new System.Data.Odbc.OdbcCommand() { CommandText = "Select [clave],[valor] from tbDatosCliente where [idSujeto]=" + IdSujeto.ToString(), Connection = conn, CommandType = CommandType.Text };
-                var a = new System.Data.Odbc.OdbcDataAdapter(cmd);
-                a.Fill(dt);
-                foreach(DataRow dr in dt.Rows)
+                using (var conn = new System.Data.Odbc.OdbcConnection(Configuration.EvolutionDbConnectionString))
                 {
-                    // A repeated clave in the table makes Add throw, which is reported as a load
-                    // error.
-                    Add(Convert.ToString(dr["clave"]), new DatoCliente(Convert.ToString(dr["valor"])));
+                    conn.Open();
+                    // IdSujeto is a long, so concatenating it can only produce digits and a sign.
+                    var cmd = new System.Data.Odbc.OdbcCommand() { CommandText = "Select [clave],[valor] from tbDatosCliente where [idSujeto]=" + IdSujeto.ToString(), Connection = conn, CommandType = CommandType.Text };
+                    var a = new System.Data.Odbc.OdbcDataAdapter(cmd);
+                    a.Fill(dt);
+                    foreach(DataRow dr in dt.Rows)
+                    {
+                        // A repeated clave in the table makes Add throw, which is reported as a load
+                        // error.
+                        Add(Convert.ToString(dr["clave"]), new DatoCliente(Convert.ToString(dr["valor"])));
+                    }
+                    conn.Close();
                 }
-                conn.Close();
                 // bLoaded is set only after every row is added, so a failed load leaves it false
                 // and the next access retries.
                 bLoaded = true;

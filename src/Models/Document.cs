@@ -203,14 +203,13 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 				Traces.Error(o.Message);
 			}
 
-			// Failure is decided by the transaction id alone; if the cause code is empty the
-			// response still reports success.
-			if(idTransaccion == -1 && strCodigoCausa != string.Empty)
+			// Failure is decided by the transaction id alone, even when the cause code is empty.
+			if(idTransaccion == -1)
 			{
 				response.result = false;
-				// Int32.Parse throws if the cause code is null or not numeric, and that exception
-				// is not caught here.
-				response.eCodigoCausa = Int32.Parse(strCodigoCausa);
+				// A cause code that is empty or not numeric gives 0.
+				Int32.TryParse(strCodigoCausa, out int eCodigoCausa);
+				response.eCodigoCausa = eCodigoCausa;
 				response.sTextoCausa = strCausa;
 			}
 			else
@@ -231,7 +230,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 			foreach (var item in dicDataRecords)
 			{
 				// Entries are joined with no separator; this text is only for the trace line.
-				t.Append(item.Key.ToString() + ": " + item.Value.ToString());
+				t.Append(item.Key.ToString() + ": " + item.Value);
 			}
 			return t.ToString();
 		}

@@ -165,7 +165,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             this.LocalizadorValue    = localizador != DBNull.Value  ? (string)localizador  : null;
             this.Observaciones       = observaciones != DBNull.Value ? (string)observaciones : null;
             // The value must be a boxed decimal; a boxed long or int throws on unboxing.
-            this.IdFinal             = idFinal == DBNull.Value ? null : (long?)((decimal)idFinal);
+            this.IdFinal             = idFinal == DBNull.Value || idFinal == null ? null : (long?)((decimal)idFinal);
             this.FinalesConsecutivos = (int)finalesConsecutivos;
             // As with the DataRow load, only exactly 1 counts as principal.
             this._isPrincipal        = (isPrincipal == 1M);

@@ -173,13 +173,12 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models {
                         cmd.Parameters.Add("@idTipo", OdbcType.Numeric, 2).Value = idTipo ?? loc.IdTipo;
                         cmd.Parameters.Add("@bPrincipal", OdbcType.TinyInt).Value = ((principal ?? loc.IsPrincipal) ? 1 : 0);
 
-                        // The return code is not checked here, so true means only that the call
-                        // ran without an exception.
                         cmd.ExecuteNonQuery();
 
                         Load(_idSujeto);
 
-                        return true;
+                        // As in SetFirst, success requires return code 0.
+                        return Convert.ToInt32(cmd.Parameters["@ret"].Value) == 0;
                     }
                 } catch (Exception ex) {
                     Traces.Error(ex);
@@ -213,8 +212,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models {
                         // database even when the procedure reports a failure.
                         Load(_idSujeto);
 
-                        // Success here requires return code 0, unlike Update and Delete, which
-                        // ignore it.
+                        // Success here requires return code 0, as in Update and Delete.
                         return Convert.ToInt32(cmd.Parameters["@ret"].Value) == 0;
                     }
                 } catch (Exception ex) {
@@ -280,15 +278,14 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models {
                         cmd.Parameters["@ret"].Direction = ParameterDirection.ReturnValue;
                         cmd.Parameters.Add("@idLocalizador", OdbcType.Numeric, 10).Value = loc.IdLocalizador;
 
-                        // As in Update, the return code is ignored; true only means no exception
-                        // was thrown.
                         cmd.ExecuteNonQuery();
 
                         // Reloading brings back the order that remains after the procedure deletes
                         // the row.
                         Load(_idSujeto);
 
-                        return true;
+                        // As in Update, success requires return code 0.
+                        return Convert.ToInt32(cmd.Parameters["@ret"].Value) == 0;
                     }
                 } catch (Exception ex) {
                     Traces.Error(ex);

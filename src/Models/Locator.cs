@@ -168,7 +168,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
         }
 
         /// <summary>
-        /// Used when numeric columns arrive as decimal; DBNull marks the nullable text and
+        /// Used when numeric columns arrive as decimal; DBNull or null marks the nullable text and
         /// disposition columns.
         /// </summary>
         internal void Load(decimal locatorId
@@ -193,7 +193,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             Remarks = remarks != DBNull.Value ? (string)remarks : null;
             // The disposition object must be a boxed decimal; a boxed long or int here throws
             // InvalidCastException on unboxing.
-            CallDispositionId = callDispositionId != DBNull.Value ? (long)(decimal)callDispositionId : new long?();
+            CallDispositionId = callDispositionId != DBNull.Value && callDispositionId != null ? (long)(decimal)callDispositionId : new long?();
             CallDispositionsConsecutive = (int)callDispositionsConsecutive;
             // Only exactly 1 counts as main, so 1.0 is main but 2 is not.
             _isMain = (isMain == decimal.One);

@@ -175,11 +175,10 @@ ORDER BY
                         EvolutionDbSqlCmd.Parameters.Add("@idTipo", OdbcType.Numeric, 2).Value = typeId ?? editLocator.TypeId;
                         EvolutionDbSqlCmd.Parameters.Add("@bPrincipal", OdbcType.TinyInt).Value = (primary??editLocator.IsMain) ? 1 : 0;
 
-                        // The procedure's return value is not checked, so true means only that the
-                        // call ran without an exception.
                         EvolutionDbSqlCmd.ExecuteNonQuery();
 						Load(this._customerId);
-						return true;
+						// As in SetFirst, true only when the procedure returned 0.
+						return Convert.ToInt32(EvolutionDbSqlCmd.Parameters["@ret"].Value) == 0;
 					}
 				}
 				catch (Exception ex)
@@ -266,11 +265,11 @@ ORDER BY
 						EvolutionDbSqlCmd.Parameters["@ret"].Direction = ParameterDirection.ReturnValue;
 						EvolutionDbSqlCmd.Parameters.Add("@idLocalizador", OdbcType.Numeric, 10).Value = editLocator.LocatorId;
 						
-						// As in Update, the procedure's return value is ignored. Any call that
-						// completes reports success and reloads the list.
+						// As in Update, any call that completes reloads the list, and true only
+						// when the procedure returned 0.
 						EvolutionDbSqlCmd.ExecuteNonQuery();
 						Load(this._customerId);
-						return true;
+						return Convert.ToInt32(EvolutionDbSqlCmd.Parameters["@ret"].Value) == 0;
 					}
 				}
 				catch (Exception ex)

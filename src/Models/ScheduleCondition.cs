@@ -79,14 +79,14 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             if (nDiaVar == 0) nDiaVar = 7;
 
             // A Month or MonthDay of zero or less means no filter. For WeekDay, only -1 means no
-            // filter.
+            // filter, and 0 is read as Sunday (7) as for the weekday range below.
             if ((this.Month > 0) && (fecha.Month != this.Month))
                 return !bRetorno;
 
             if ((this.MonthDay > 0) && (fecha.Day != this.MonthDay))
                 return !bRetorno;
 
-            if ((this.WeekDay != -1) && (nDiaVar != this.WeekDay))
+            if ((this.WeekDay != -1) && (nDiaVar != ((this.WeekDay == 0) ? 7 : this.WeekDay)))
                 return !bRetorno;
 
             if (NotEnRango(fecha.Month, this.MonthStart, this.MonthFinish))
@@ -103,9 +103,9 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             if (NotEnRango(fecha, this.DateStart, this.DateFinish))
                 return !bRetorno;
 
-            // Without a time of day, a date that passed every check above returns true directly.
+            // Without a time of day, a date that passed every check above is a full match.
             if (!hora.HasValue)
-                return true;
+                return bRetorno;
 
             // All three times are moved onto today's date so only the time of day is compared. The
             // input keeps its seconds but the limits are cut to whole minutes. For example, with a
@@ -153,13 +153,13 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 
         /// <summary>
         /// This overload follows the same rules with nullable bounds. Lifted comparisons against
-        /// null are false, so a null fin leaves only the lower bound in force.
+        /// null are false, so a null bound leaves only the other one in force.
         /// </summary>
         private bool NotEnRango(DateTime a, DateTime? ini, DateTime? fin)
         {
             if ((ini != null) || (fin != null))
             {
-                if ((ini <= fin) || (fin == null))
+                if ((ini <= fin) || (fin == null) || (ini == null))
                 {
                     if ((a < ini) || (a > fin))
                         return true;

@@ -74,12 +74,12 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 
         internal void Load(Script script)
         {
-            // A null script resets to the default script. Otherwise only the id and Url are
-            // copied, and StartPage becomes null.
+            // A null script resets to the default script. Otherwise the id, Url and StartPage are
+            // copied.
             if (script == null)
                 LoadDefaultScript();
             else
-                Load(script.ScriptId, script.Url);
+                Load(script.ScriptId, script.Url, script.StartPage);
         }
 
         internal void Load(long scriptId, string url, string startPage = null)
