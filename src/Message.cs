@@ -28,9 +28,12 @@ namespace Zaltevan.Evolution.EvolutionLibrary
             if (!string.IsNullOrEmpty(msg) && HttpUtility.UrlEncode(msg).Length > 2000)
             {
                 //message is too long, truncate it at whole characters, so no escape is split...
-                int len = 0, encoded = 0;
-                while (encoded + HttpUtility.UrlEncode(msg.Substring(len, 1)).Length <= 2000)
-                    encoded += HttpUtility.UrlEncode(msg.Substring(len++, 1)).Length;
+                int len = 0, encoded = 0, next;
+                while (encoded + (next = HttpUtility.UrlEncode(msg.Substring(len, 1)).Length) <= 2000)
+                {
+                    encoded += next;
+                    len++;
+                }
                 msg = msg.Substring(0, len) + "...";
             }
             return HttpUtility.UrlEncode(msg);

@@ -159,7 +159,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models{
 					if (internalDic.ContainsKey(s))
 						internalDic[s].Value = StringExtensionMethods.Substring(value, valueMaxLen);
 					else
-                        internalDic.Add(StringExtensionMethods.Substring(s, keyMaxLen), new CustomerData(StringExtensionMethods.Substring(value, valueMaxLen)) { bChanged = bLoaded });
+                        internalDic.Add(s, new CustomerData(StringExtensionMethods.Substring(value, valueMaxLen)) { bChanged = bLoaded });
 				}
 				catch (Exception e)
 				{

@@ -75,7 +75,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
                     if(internalDic.ContainsKey(s))
                         internalDic[s].Value = StringExtensionMethods.Substring(value, valueMaxLen);
                     else
-                        internalDic.Add(StringExtensionMethods.Substring(s, keyMaxLen), new DatoCliente(StringExtensionMethods.Substring(value, valueMaxLen)) { bChanged = bLoaded});
+                        internalDic.Add(s, new DatoCliente(StringExtensionMethods.Substring(value, valueMaxLen)) { bChanged = bLoaded});
                 }
                 catch (Exception ex)
                 {
