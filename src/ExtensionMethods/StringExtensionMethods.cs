@@ -101,28 +101,28 @@ namespace Zaltevan.Evolution.EvolutionLibrary.ExtensionMethods
                 return "0";
             }
 
-            byte[] buffer = Encoding.GetEncoding(1252).GetBytes(st);
-            int num = 0;
-            int num2 = 0;
-            int[] array = new int[3];
+            byte[] bytes = Encoding.GetEncoding(1252).GetBytes(st);
+            int chunk = 0;
+            int chunkSum = 0;
+            int[] chunkSums = new int[3];
             // With len 7, chunks are 3 bytes each: [0..2], [3..5], [6]. Because the chunk size is
             // +1, there are never more than three chunks.
-            int num3 = (int)Math.Truncate((double)buffer.Length / 3.0) + 1;
+            int chunkSize = (int)Math.Truncate(bytes.Length / 3.0) + 1;
 
-            for (int i = 0; i < buffer.Length; i++)
+            for (int i = 0; i < bytes.Length; i++)
             {
-                if (i % num3 == 0)
+                if (i % chunkSize == 0)
                 {
                     if (i > 0)
                     {
-                        array[num++] = num2;
+                        chunkSums[chunk++] = chunkSum;
                     }
-                    num2 = 0;
+                    chunkSum = 0;
                 }
-                num2 = (num2 + (int)buffer[i]) % 256;
+                chunkSum = (chunkSum + bytes[i]) % 256;
             }
-            array[num] = num2;
-            return (array[0] + (array[1] * 256) + (array[2] * 65536)).ToString();
+            chunkSums[chunk] = chunkSum;
+            return (chunkSums[0] + (chunkSums[1] * 256) + (chunkSums[2] * 65536)).ToString();
         }
     }
 }
