@@ -515,7 +515,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                     // Rows come back as dynamic objects and are built into Cliente through its
                     // constructor, so the column aliases in the SELECT have to match the names
                     // that constructor reads.
-                    lstCliente = conn.Query(sql, parametros).Select((Func<dynamic, Cliente>)((cliente) => new Cliente(cliente))).ToList();
+                    lstCliente = conn.Query(sql, parametros).Select(cliente => new Cliente(cliente)).ToList();
                 }
             }
             catch (Exception ex)
@@ -602,7 +602,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
 
                     // Each dynamic row is mapped through the Cliente constructor, the same way as
                     // in the locator query.
-                    lstCliente = conn.Query(sql).Select((Func<dynamic, Cliente>)((cliente) => new Cliente(cliente))).ToList();
+                    lstCliente = conn.Query(sql).Select(cliente => new Cliente(cliente)).ToList();
                 }
             }
             catch (Exception ex)

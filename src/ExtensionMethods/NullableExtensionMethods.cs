@@ -12,7 +12,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.ExtensionMethods
         {
             if (i == null)
                 return null;
-            return (Object)i.Value;
+            return i.Value;
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.ExtensionMethods
         {
             if (i == null)
                 return null;
-            return (Object)i.Value;
+            return i.Value;
         }
     }
 }

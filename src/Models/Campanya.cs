@@ -305,7 +305,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
                     {
                         // ODBC binds by position, so the parameter name is not matched against the
                         // query; a null name is sent as an empty string.
-                        cmd.Parameters.AddWithValue("@sNombreDato", (object)sNombreDato ?? string.Empty);
+                        cmd.Parameters.AddWithValue("@sNombreDato", sNombreDato ?? string.Empty);
                         object result = cmd.ExecuteScalar();
                         // A missing row and a NULL value both come back as null.
                         sValor = result == null || result is System.DBNull ? null : result.ToString();

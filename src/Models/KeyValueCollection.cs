@@ -64,7 +64,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 		/// </summary>
 		public bool GetCollection(string KeysRoot, out Dictionary<string, string> KeyValueCollection)
 		{
-			ObtenerGrupoValoresData datos = default(ObtenerGrupoValoresData);
+			ObtenerGrupoValoresData datos;
 			// Callers get an empty dictionary rather than null when the lookup fails, so they can
 			// iterate without a null check.
 			KeyValueCollection = new Dictionary<string, string>();

@@ -193,7 +193,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             Remarks = remarks != DBNull.Value ? (string)remarks : null;
             // The disposition object must be a boxed decimal; a boxed long or int here throws
             // InvalidCastException on unboxing.
-            CallDispositionId = callDispositionId != DBNull.Value && callDispositionId != null ? (long)(decimal)callDispositionId : new long?();
+            CallDispositionId = callDispositionId != DBNull.Value && callDispositionId != null ? (long)(decimal)callDispositionId : null;
             CallDispositionsConsecutive = (int)callDispositionsConsecutive;
             // Only exactly 1 counts as main, so 1.0 is main but 2 is not.
             _isMain = (isMain == decimal.One);
