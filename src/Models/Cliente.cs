@@ -650,8 +650,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
                         if (dirtyClientes)
                         {
                             // Going through the setter also trims to the AtributosCliente size.
-                            if (this.Observaciones != null && this.Observaciones.Length > 8000)
-                                this.Observaciones = this.Observaciones.Substring(0, 8000);
+                            if (this.Observaciones != null && this.Observaciones.Length > AtributosCliente.Observaciones.Size())
+                                this.Observaciones = this.Observaciones.Substring(0, AtributosCliente.Observaciones.Size());
 
                             // ODBC parameters are positional. The AddParameter calls below must
                             // follow this exact order of ?s, ending with idSujeto. The names

@@ -1309,12 +1309,12 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
                         if (dirtyClientes)
                         {
                             //Ensure that the string is smaller enough to be saved in the database by removing any extra information
-                            if (Remarks != null && Remarks.Length > 8000)
+                            if (Remarks != null && Remarks.Length > CustomerAttributes.Observaciones.Size())
                             {
                                 // The Remarks setter already cuts to the column size, but loading
                                 // bypasses the setter, so this keeps an 8000-character cap before
                                 // writing.
-                                Remarks = Remarks.Substring(0, 8000);
+                                Remarks = Remarks.Substring(0, CustomerAttributes.Observaciones.Size());
                             }
 
                             //Prepare update query to save on clientes 

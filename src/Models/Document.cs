@@ -161,7 +161,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 		/// Forward this document to a user in specific campaign or 
 		/// to all users in campaign if no user is given.
 		/// </summary>
-		public GenericResponse Forward(out long idTransaccion, long idTransaccionActual, long idCampanya, string sFrom = "", string sTo = "", int nChannel = 98, long idAgente = 0,
+		public GenericResponse Forward(out long idTransaccion, long idTransaccionActual, long idCampanya, string sFrom = "", string sTo = "", int nChannel = (int)ChannelType.Unknown, long idAgente = 0,
 			long idSujeto = 0, Dictionary<long, long> dicSkillSet = null, long nHandicap = 0, int nPrioridad = 0, Dictionary<string, string> dicDataRecords = null)
 		{
 			idTransaccion = -1;

@@ -72,7 +72,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
         {
             // Type 0 includes the matching times: a full match returns true and any failed check
             // returns false. Any other Type inverts both results.
-            bool bRetorno = (this.Type == 0);
+            bool bRetorno = (this.Type == ScheduleConditionType.IN_TARGET);
             // DayOfWeek puts Sunday at 0. It is moved to 7 so weekdays run 1 (Monday) to 7
             // (Sunday), and a wrapping range such as 5..1 can cover Friday through Monday.
             int nDiaVar = Convert.ToInt32(fecha.DayOfWeek);
