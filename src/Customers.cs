@@ -89,7 +89,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
             // A null time zone gives a null id, which Parameter turns into DBNULL for the
             // procedure.
             var IdTimeZoneShift = timeZone?.Id.Value();
-            var sp_CreacionSujeto = false;
+            var originalIdReceived = false;
             // With no original id, sp_AltaSujeto is called and the generated id comes back through
             // the ref parameter to the caller. With an original id, sp_newSujeto stores the one
             // given.
@@ -119,7 +119,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                 // Marks that sp_newCustomer was used. This makes the UPDATE below also write the
                 // personal id, remarks and preferred channel, which that procedure does not
                 // accept.
-                sp_CreacionSujeto = true;
+                originalIdReceived = true;
             }
 
             // -1 is the only value taken as failure here. Any other id returned by the procedures
@@ -146,9 +146,9 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                            .Append(num1.HasValue ? "NUM1=?," : "")
                            .Append(num2.HasValue ? "NUM2=?," : "")
                            .Append(num3.HasValue ? "NUM3=?," : "")
-                           .Append(sp_CreacionSujeto && !string.IsNullOrWhiteSpace(personalId) ? "sDni=?," : "")
-                           .Append(sp_CreacionSujeto && !string.IsNullOrWhiteSpace(remarks) ? "OBSERVACIONES=?," : "")
-                           .Append(sp_CreacionSujeto && preferredChannel.HasValue ? "nCanalPreferencial=?," : "")
+                           .Append(originalIdReceived && !string.IsNullOrWhiteSpace(personalId) ? "sDni=?," : "")
+                           .Append(originalIdReceived && !string.IsNullOrWhiteSpace(remarks) ? "OBSERVACIONES=?," : "")
+                           .Append(originalIdReceived && preferredChannel.HasValue ? "nCanalPreferencial=?," : "")
                     ;
 
                     // When no optional field has a value, the builder is empty and no UPDATE is
@@ -187,9 +187,9 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                             if (num1.HasValue) dbCommand.Parameters.Add("@NUM1", OdbcType.Int).Value = num1;
                             if (num2.HasValue) dbCommand.Parameters.Add("@NUM2", OdbcType.Int).Value = num2;
                             if (num3.HasValue) dbCommand.Parameters.Add("@NUM3", OdbcType.Int).Value = num3;
-                            if (sp_CreacionSujeto && !string.IsNullOrWhiteSpace(personalId)) dbCommand.Parameters.Add("@sDni", OdbcType.NVarChar).Value = personalId;
-                            if (sp_CreacionSujeto && !string.IsNullOrWhiteSpace(remarks)) dbCommand.Parameters.Add("@OBSERVACIONES", OdbcType.NVarChar).Value = remarks;
-                            if (sp_CreacionSujeto && preferredChannel.HasValue) dbCommand.Parameters.Add("@nCanalPreferencial", OdbcType.Int).Value = preferredChannel;
+                            if (originalIdReceived && !string.IsNullOrWhiteSpace(personalId)) dbCommand.Parameters.Add("@sDni", OdbcType.NVarChar).Value = personalId;
+                            if (originalIdReceived && !string.IsNullOrWhiteSpace(remarks)) dbCommand.Parameters.Add("@OBSERVACIONES", OdbcType.NVarChar).Value = remarks;
+                            if (originalIdReceived && preferredChannel.HasValue) dbCommand.Parameters.Add("@nCanalPreferencial", OdbcType.Int).Value = preferredChannel;
                             // This must be added last, because the WHERE clause holds the final
                             // '?' in the statement.
                             dbCommand.Parameters.Add("@idSujeto", OdbcType.Int).Value = customerId;

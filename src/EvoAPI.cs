@@ -255,7 +255,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                             //URL Generation
                             RestClient restClient;
                             QueryStringBuilder queryStringBuilder;
-                            GenericResponse ResultadoXML = new GenericResponse();
+                            GenericResponse response = new GenericResponse();
 
                             if (string.IsNullOrEmpty(AgentApp.WebagentAPIPrivate))
                             {
@@ -289,22 +289,22 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                             {
                                 var jsonResponse = restClient.MakeRequest(actionName, queryStringBuilder);
                                 System.Web.Script.Serialization.JavaScriptSerializer json_serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                                ResultadoXML = json_serializer.Deserialize<GenericResponse>(jsonResponse);
+                                response = json_serializer.Deserialize<GenericResponse>(jsonResponse);
                             }
                             catch (Exception error)
                             {
                                 Traces.Error(string.Format("Error invoking the WebAgent EvoAPI [{2}]. Error: {0} / restClient URI: {1}{2}", error.Message, restClient.GetUri(), actionName));
-                                ResultadoXML = new GenericResponse
+                                response = new GenericResponse
                                 {
                                     result = false,
                                     eCodigoCausa = 0,
                                     sTextoCausa = string.Format("Error invoking the WebAgent EvoAPI [{0}]. {1}", actionName, error.Message)
                                 };
                             }
-                            if (!ResultadoXML.result)
+                            if (!response.result)
                             {
-                                Traces.Trace("Error Ending the management. Cause:" + ResultadoXML.sTextoCausa);
-                                Message.ShowError("Error ending the transaction. Cause: " + ResultadoXML.sTextoCausa);
+                                Traces.Trace("Error Ending the management. Cause:" + response.sTextoCausa);
+                                Message.ShowError("Error ending the transaction. Cause: " + response.sTextoCausa);
                             }
 
                             /* WEBAGENT

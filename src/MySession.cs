@@ -143,11 +143,11 @@ namespace Zaltevan.Evolution.EvolutionLibrary
         {
             get
             {
-                return (Comm.ZaltevanCommMiscWrapper)HttpContext.Current.Session[ObjectNames.EvomCommMiscWrapper];
+                return (Comm.ZaltevanCommMiscWrapper)HttpContext.Current.Session[ObjectNames.EvoCommMiscWrapper];
             }
             set
             {
-                HttpContext.Current.Session[ObjectNames.EvomCommMiscWrapper] = value;
+                HttpContext.Current.Session[ObjectNames.EvoCommMiscWrapper] = value;
             }
         }
 
@@ -251,8 +251,8 @@ namespace Zaltevan.Evolution.EvolutionLibrary
             public const string Agente = "SYS_AGENTE";
             public const string Campanya = "SYS_CAMPANYA";
             public const string Transaccion = "SYS_TRANSACCION";
-            public const string EvomCommMisc = "SYS_EVOCOMMMISC";
-            public const string EvomCommMiscWrapper = "SYS_EVOCOMMMISCWRAPPER";
+            public const string EvoCommMisc = "SYS_EVOCOMMMISC";
+            public const string EvoCommMiscWrapper = "SYS_EVOCOMMMISCWRAPPER";
             public const string SessionIdHash = "SessionIdHash";
             public const string AgentApp = "SYS_AGENTAPP";
             public const string Customer = "SYS_CUSTOMER";

@@ -146,7 +146,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 			if (_idSchedule == 0)
 				return true;
 
-			bool bExcludeActive = false;
+			bool bIncludeActive = false;
 
 			foreach (var c in _lstScheduleConditions)
 			{
@@ -157,15 +157,15 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
 				}
 
 				if ((c.Type == ((int)eScheduleConditionType.INCLUDE))
-					 && !bExcludeActive)
+					 && !bIncludeActive)
 				{
 					// Once an INCLUDE condition has matched it stays true, so later INCLUDE
 					// conditions are skipped, but EXCLUDE conditions are still checked for the
 					// rest of the loop.
-					bExcludeActive = c.IsActive(date, time);
+					bIncludeActive = c.IsActive(date, time);
 				}
 			}
-			return bExcludeActive;
+			return bIncludeActive;
 		}
 
 		internal Campaign()
