@@ -310,7 +310,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                             OdbcType = OdbcType.VarChar,
                             Direction = ParameterDirection.Output,
                             Value = "",
-                            Size = 36
+                            Size = AtributosCliente.IdOriginal.Size()
                         });
                         cmd.Parameters.Add(Parameter("@sNombre", sNombre, OdbcType.VarChar, ParameterDirection.Input));
                         cmd.Parameters.Add(Parameter("@sApellido1", sApellido1, OdbcType.VarChar, ParameterDirection.Input));

@@ -252,7 +252,7 @@ namespace Zaltevan.Evolution.EvolutionLibrary
                         OdbcType = OdbcType.VarChar,
                         Direction = ParameterDirection.Output,
                         Value = "",
-                        Size = 36
+                        Size = CustomerAttributes.IdOriginal.Size()
                     });
 
                     dbCommand.Parameters.Add(Parameter("@sNombre", sName, OdbcType.VarChar, ParameterDirection.Input));
