@@ -49,10 +49,10 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models
             // characters equal the stored value leaves both the field and the flag unchanged.
             set
             {
-                string s_out = StringExtensionMethods.Substring(value, AtributosCliente.IdOriginal.Size());
-                if (idOriginal != s_out)
+                string newValue = StringExtensionMethods.Substring(value, AtributosCliente.IdOriginal.Size());
+                if (idOriginal != newValue)
                 {
-                    idOriginal = s_out;
+                    idOriginal = newValue;
                     dirtyClientes = true;
                 }
             }
