@@ -278,9 +278,9 @@ namespace Zaltevan.Evolution.EvolutionLibrary.Models{
         /// <summary>
         /// Key is the primary key and identity field with a 40-character limit, matching keyMaxLen.
         /// </summary>
-        [DataObjectField(true, true, false, 40)]
+        [DataObjectField(true, true, false, DicCustomerData.keyMaxLen)]
         public string Key { get; set; }
-        [DataObjectField(false, false, true, 250)]
+        [DataObjectField(false, false, true, DicCustomerData.valueMaxLen)]
         public string Value { get; set; }
 
         public CustomerAdditionalData()
